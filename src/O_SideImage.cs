@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public class O_SideImage : MonoBehaviour {
+	private void Start () {
+		float tmpRate = Screen.width * VarList.screenHeightAdjust;
+
+		if (tmpRate > VarList.screenWidthStandard) {
+			RectTransform tmpRect = GetComponent<RectTransform> ();
+			// Width is half the overflow past the standard width, the share of one side; height
+			// stays fixed at 2208.
+			tmpRect.sizeDelta = new Vector2 ((tmpRate - VarList.screenWidthStandard) * 0.5f, 2208);
+		} else {
+			gameObject.SetActive (false);
+		}
+	}
+}
