@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using DG.Tweening;
-using DG.Tweening.Core;
-using DG.Tweening.Plugins.Options;
 
 public class O_GetCoinParticle : MonoBehaviour {
 	private SpriteRenderer render;

@@ -1,0 +1,6 @@
+namespace ZennoVia
+{
+    public class StateManager
+    {
+    }
+}
