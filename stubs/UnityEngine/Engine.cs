@@ -70,6 +70,12 @@ namespace UnityEngine
             SceneManagement.SceneManager.Reset();
             DG.Tweening.DOTween.Reset();
             Input.EndFrame();
+            UM_InAppPurchaseManager.Client.Reset();
+            IronSourceEvents.Reset();
+            Facebook.Unity.FB.Reset();
+            MNP.Reset();
+            MNPopup.Reset();
+            Percent.CrossPromotion.Reset();
         }
 
         static void RunStarts()

@@ -29,12 +29,6 @@ namespace UnityEngine
             Console.Out.WriteLine("Quit");
             quitting?.Invoke();
         }
-
-        internal static void Reset()
-        {
-            targetFrameRate = -1;
-            quitting = null;
-        }
     }
 
     public static class PlayerPrefs
@@ -82,12 +76,6 @@ namespace UnityEngine
             if (folder == null) return;
             Directory.CreateDirectory(folder);
             File.WriteAllText(FilePath, JsonSerializer.Serialize(values, fileOptions));
-        }
-
-        internal static void Reset()
-        {
-            folder = null;
-            values.Clear();
         }
     }
 

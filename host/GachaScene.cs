@@ -1,6 +1,7 @@
 using UnityEngine;
+
 public static partial class Scenes
 {
-    public static void InGame() { Root("InGame").SetActive(true); }
+    /// <summary>Scene 3: the gacha.</summary>
     public static void Gacha() { Root("Gacha").SetActive(true); }
 }

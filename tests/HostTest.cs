@@ -1,0 +1,38 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Each test plays on a fresh engine with its own saved-record folder and reads what the host prints.</summary>
+public abstract class HostTest : IDisposable
+{
+    protected readonly StringWriter output = new StringWriter();
+    readonly TextWriter console = Console.Out;
+    protected readonly string folder = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+
+    protected HostTest()
+    {
+        PlayerPrefs.Folder = folder;
+        Console.SetOut(output);
+    }
+
+    /// <summary>Boots the host to the title, as `dotnet run --project host` does.</summary>
+    protected void Start() { Program.Start(); }
+
+    protected void Run(params string[] lines) { foreach (var line in lines) Program.Run(line); }
+
+    protected static GameObject Find(string name) { return Program.Find(name, false); }
+
+    protected static T Get<T>(string name) { return Find(name).GetComponent<T>(); }
+
+    protected static DBUser Record { get { return M_DataManager.Instance.dbUser; } }
+
+    public void Dispose()
+    {
+        Console.SetOut(console);
+        Engine.Reset();
+        if (Directory.Exists(folder)) Directory.Delete(folder, true);
+    }
+}
