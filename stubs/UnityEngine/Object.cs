@@ -210,7 +210,7 @@ namespace UnityEngine
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     if (!engine && !f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
-                    if (f.IsNotSerialized && !engine) continue;
+                    if (f.IsDefined(typeof(NonSerializedAttribute), false) && !engine) continue;
                     f.SetValue(to, MapValue(f.GetValue(from), map));
                 }
             }
