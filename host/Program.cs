@@ -69,7 +69,7 @@ public static class Program
                 MNPopup.Current.Press(string.Join(" ", words.Skip(1)));
                 break;
             case "show":
-                Console.WriteLine(Show(Find(words[1], false)));
+                Console.WriteLine(Show(Find(string.Join(" ", words.Skip(1)), false)));
                 break;
             default:
                 Console.WriteLine("Unknown command: " + words[0]);
@@ -126,6 +126,12 @@ public static class Program
         Collider2D ca = a.GetComponent<Collider2D>(), cb = b.GetComponent<Collider2D>();
         if (ca.isTrigger || cb.isTrigger)
         {
+            foreach (var (area, body) in new[] { (a, b), (b, a) })
+                if (area.GetComponent<AreaEffector2D>() is AreaEffector2D effector && body.GetComponent<Rigidbody2D>() is Rigidbody2D rigid)
+                {
+                    effector.bodies.Clear();
+                    effector.bodies.Add(rigid);
+                }
             a.SendMessage("OnTriggerEnter2D", cb);
             b.SendMessage("OnTriggerEnter2D", ca);
             a.SendMessage("OnTriggerExit2D", cb);
@@ -148,7 +154,6 @@ public static class Program
         {
             if (c is Transform) continue;
             s.Append("\n  ").Append(c.GetType().Name);
-            if (c is Text t) s.Append(" text \"").Append(t.text).Append('"');
             if (c is Graphic gr) s.AppendFormat(CultureInfo.InvariantCulture, " colour ({0:0.##}, {1:0.##}, {2:0.##}) alpha {3:0.##}", gr.color.r, gr.color.g, gr.color.b, gr.color.a);
             if (c is Image i) s.Append(" sprite ").Append(i.sprite == null ? "none" : i.sprite.name).AppendFormat(CultureInfo.InvariantCulture, " fill {0:0.##}", i.fillAmount);
             if (c is SpriteRenderer sr) s.Append(" sprite ").Append(sr.sprite == null ? "none" : sr.sprite.name).AppendFormat(CultureInfo.InvariantCulture, " alpha {0:0.##}", sr.color.a);

@@ -116,9 +116,10 @@ public class O_Ball : MonoBehaviour
         // out of view.
         returnPos = new Vector3(0f, deadLine - 0.5f, 0f);
         isReturn = false;
-        // OnEnable undoes the recall state, making a reused ball dynamic and able to collide
-        // again.
+        // OnEnable undoes the recall state, making a reused ball dynamic, at rest and able to
+        // collide again.
         rigidComp.bodyType = RigidbodyType2D.Dynamic;
+        rigidComp.velocity = Vector2.zero;
         coll.enabled = true;
         M_DataManager dataManager = M_DataManager.Instance;
         ballDamage = dataManager.dbUser.ballInfo[ballIndex].beginDamage;

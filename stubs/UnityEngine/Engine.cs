@@ -99,9 +99,12 @@ namespace UnityEngine
 
         internal static void Wake(Component c)
         {
-            if (!(c is MonoBehaviour b) || b.awoken) return;
-            b.awoken = true;
-            Send(b, "Awake");
+            if (!(c is MonoBehaviour b)) return;
+            if (!b.awoken)
+            {
+                b.awoken = true;
+                Send(b, "Awake");
+            }
             if (!b.destroyed && b.enabled && b.gameObject.activeInHierarchy) Enable(b);
         }
 
