@@ -27,6 +27,28 @@ namespace DG.Tweening
             return snapping ? MathF.Round(value) : value;
         }
 
+        // Tweens one axis (0 x, 1 y) of a vector and keeps the others as they are then.
+        static Tweener Axis(Component target, float duration, Func<Vector3> get, Action<Vector3> set, int axis, float endValue, bool snapping = false)
+        {
+            float start = axis == 0 ? get().x : get().y;
+            return new Tweener(target, duration, p =>
+            {
+                Vector3 v = get();
+                float value = Snap(L(start, endValue, p), snapping);
+                set(axis == 0 ? new Vector3(value, v.y, v.z) : new Vector3(v.x, value, v.z));
+            });
+        }
+
+        static Tweener Fade(Component target, float duration, Func<Color> get, Action<Color> set, float endValue)
+        {
+            float start = get().a;
+            return new Tweener(target, duration, p =>
+            {
+                Color c = get();
+                set(new Color(c.r, c.g, c.b, L(start, endValue, p)));
+            });
+        }
+
         static Vector3 Wave(Vector3 strength, int vibrato, float p, bool fadeOut)
         {
             float angle = 2f * MathF.PI * Math.Max(1, vibrato) * p;
@@ -43,22 +65,12 @@ namespace DG.Tweening
 
         public static Tweener DOMoveX(this Transform target, float endValue, float duration)
         {
-            float start = target.position.x;
-            return new Tweener(target, duration, p =>
-            {
-                Vector3 v = target.position;
-                target.position = new Vector3(L(start, endValue, p), v.y, v.z);
-            });
+            return Axis(target, duration, () => target.position, v => target.position = v, 0, endValue);
         }
 
         public static Tweener DOMoveY(this Transform target, float endValue, float duration)
         {
-            float start = target.position.y;
-            return new Tweener(target, duration, p =>
-            {
-                Vector3 v = target.position;
-                target.position = new Vector3(v.x, L(start, endValue, p), v.z);
-            });
+            return Axis(target, duration, () => target.position, v => target.position = v, 1, endValue);
         }
 
         public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration)
@@ -69,22 +81,12 @@ namespace DG.Tweening
 
         public static Tweener DOLocalMoveX(this Transform target, float endValue, float duration, bool snapping = false)
         {
-            float start = target.localPosition.x;
-            return new Tweener(target, duration, p =>
-            {
-                Vector3 v = target.localPosition;
-                target.localPosition = new Vector3(Snap(L(start, endValue, p), snapping), v.y, v.z);
-            });
+            return Axis(target, duration, () => target.localPosition, v => target.localPosition = v, 0, endValue, snapping);
         }
 
         public static Tweener DOLocalMoveY(this Transform target, float endValue, float duration)
         {
-            float start = target.localPosition.y;
-            return new Tweener(target, duration, p =>
-            {
-                Vector3 v = target.localPosition;
-                target.localPosition = new Vector3(v.x, L(start, endValue, p), v.z);
-            });
+            return Axis(target, duration, () => target.localPosition, v => target.localPosition = v, 1, endValue);
         }
 
         public static Tweener DOScale(this Transform target, Vector3 endValue, float duration)
@@ -100,22 +102,12 @@ namespace DG.Tweening
 
         public static Tweener DOScaleX(this Transform target, float endValue, float duration)
         {
-            float start = target.localScale.x;
-            return new Tweener(target, duration, p =>
-            {
-                Vector3 v = target.localScale;
-                target.localScale = new Vector3(L(start, endValue, p), v.y, v.z);
-            });
+            return Axis(target, duration, () => target.localScale, v => target.localScale = v, 0, endValue);
         }
 
         public static Tweener DOScaleY(this Transform target, float endValue, float duration)
         {
-            float start = target.localScale.y;
-            return new Tweener(target, duration, p =>
-            {
-                Vector3 v = target.localScale;
-                target.localScale = new Vector3(v.x, L(start, endValue, p), v.z);
-            });
+            return Axis(target, duration, () => target.localScale, v => target.localScale = v, 1, endValue);
         }
 
         public static Tweener DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode)
@@ -190,22 +182,12 @@ namespace DG.Tweening
 
         public static Tweener DOFade(this Graphic target, float endValue, float duration)
         {
-            float start = target.color.a;
-            return new Tweener(target, duration, p =>
-            {
-                Color c = target.color;
-                target.color = new Color(c.r, c.g, c.b, L(start, endValue, p));
-            });
+            return Fade(target, duration, () => target.color, c => target.color = c, endValue);
         }
 
         public static Tweener DOFade(this SpriteRenderer target, float endValue, float duration)
         {
-            float start = target.color.a;
-            return new Tweener(target, duration, p =>
-            {
-                Color c = target.color;
-                target.color = new Color(c.r, c.g, c.b, L(start, endValue, p));
-            });
+            return Fade(target, duration, () => target.color, c => target.color = c, endValue);
         }
 
         public static Tweener DOColor(this Graphic target, Color endValue, float duration)
