@@ -183,6 +183,7 @@ public class M_TitleUIManager : MonoBehaviour, IEventListener {
 	}
 
 	public IEnumerator Start () {
+		InitEventListener ();
 		M_GameManager.Instance.isPossibleOneMore = true;
 		bestText.text = M_DataManager.Instance.dbUser.bestStage.ToString ();
 		// This undoes a timeScale of 0 left by a pause or exit dialog elsewhere; the
