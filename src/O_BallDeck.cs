@@ -358,6 +358,7 @@ public class O_BallDeck : MonoBehaviour {
                 } else if (isPointerEnterInDeckIndex != -1) {
                     DropDragInDragDeck(isPointerEnterInDeckIndex);
                 }
+                nowSelectDeckIndex = -1;
                 UpdateDeck();
                 InitDeckArea();
             }
@@ -668,7 +669,6 @@ public class O_BallDeck : MonoBehaviour {
     public IEnumerator PointerEnterDeckCor(int deckIndex) {
         yield return null;
         isPointerEnterInDeckIndex = deckIndex;
-        nowSelectDeckIndex = deckIndex;
         deckArea[deckIndex].SetAsLastSibling();
         deckArea[deckIndex].DOKill();
         deckArea[deckIndex].DOScale(1.2f, 0.1f);

@@ -12,7 +12,13 @@ namespace UnityEngine
     {
         internal bool destroyed;
         internal float destroyAt = -1;
-        public string name { get; set; }
+        string objectName;
+
+        public string name
+        {
+            get { return this is Component c ? c.gameObject.name : objectName; }
+            set { if (this is Component c) c.gameObject.name = value; else objectName = value; }
+        }
 
         public override string ToString() { return name; }
         public override bool Equals(object other) { return other is Object o ? this == o : other == null && destroyed; }
@@ -128,7 +134,6 @@ namespace UnityEngine
         {
             var c = (Component)Activator.CreateInstance(type, true);
             c.gameObject = this;
-            c.name = name;
             components.Add(c);
             return c;
         }
