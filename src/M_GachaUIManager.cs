@@ -739,9 +739,8 @@ public class M_GachaUIManager : MonoBehaviour {
         }
         else
         {
-            // Slots fill in draw order: with 10 queued before this call the count here is 9,
-            // giving slot 1, and the last ball shown gets slot 9, so slot 0 is never filled by
-            // this path.
+            // Slots fill in draw order: the shown ball is removed only at the end of this call, so
+            // the first of 10 queued gets slot 0 and the last ball shown gets slot 9.
             int tmpRandom = 10 - gainBallIndexList.Count;
             gainBallList[tmpRandom].transform.gameObject.SetActive(true);
 
