@@ -87,6 +87,12 @@ public static class Program
 
     public static object Click(GameObject target, string method, string arg = null)
     {
+        var button = target.GetComponent<Button>();
+        if (button != null && !(button.enabled && button.interactable))
+        {
+            Console.WriteLine(target.name + " is not interactable");
+            return null;
+        }
         foreach (var c in target.GetComponents<MonoBehaviour>())
         {
             var m = c.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)

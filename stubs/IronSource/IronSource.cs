@@ -1,4 +1,4 @@
-// Stand-in for the IronSource ads plug-in: an interstitial shows and closes, a rewarded video is always available, shows, rewards and closes.
+// Stand-in for the IronSource ads plug-in: init and loading are reported, an interstitial shows and closes, a rewarded video is always available, shows, rewards and closes.
 using System;
 
 public class IronSource
@@ -9,6 +9,7 @@ public class IronSource
 
     public void init(string appKey)
     {
+        Console.WriteLine("[Ads] initialized");
         IronSourceEvents.RaiseAvailability(true);
     }
 
@@ -16,7 +17,10 @@ public class IronSource
 
     public void validateIntegration() { }
 
-    public void loadInterstitial() { }
+    public void loadInterstitial()
+    {
+        Console.WriteLine("[Ads] loaded an interstitial");
+    }
 
     public void showInterstitial()
     {
