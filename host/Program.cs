@@ -130,6 +130,11 @@ public static class Program
     public static void Hit(GameObject a, GameObject b)
     {
         Collider2D ca = a.GetComponent<Collider2D>(), cb = b.GetComponent<Collider2D>();
+        if (!ca.enabled || !cb.enabled)
+        {
+            Console.WriteLine("No contact: a collider of " + a.name + " or " + b.name + " is off");
+            return;
+        }
         if (ca.isTrigger || cb.isTrigger)
         {
             foreach (var (area, body) in new[] { (a, b), (b, a) })

@@ -36,7 +36,7 @@ public class GachaTests : HostTest
     /// <summary>Plays the deck's two balls into the game-over line.</summary>
     void LoseTheStage()
     {
-        Run("click InGameUI ClickStartGame 0", "wait 4");
+        Run("click InGameUI ClickStartGame 0", "wait 5");
         foreach (var ball in new[] { "Ball0(Clone)", "Ball1(Clone)" })
             Run("pointer TouchPanel down 621 800", "pointer TouchPanel drag 621 500", "pointer TouchPanel up 621 500", "wait 0.5", "hit " + ball + " GameOverLine", "wait 2");
     }

@@ -40,9 +40,9 @@ namespace UnityEngine
                 Time.deltaTime = frameDelta;
             }
             SendAll("Update");
+            DG.Tweening.DOTween.Step(Time.deltaTime, Time.unscaledDeltaTime);
             foreach (var co in coroutines.ToArray()) co.Step();
             coroutines.RemoveAll(c => c.done);
-            DG.Tweening.DOTween.Step(Time.deltaTime, Time.unscaledDeltaTime);
             foreach (var obj in pendingDestroy.ToArray())
                 if (obj.destroyAt <= Time.time + 1e-5f)
                 {
