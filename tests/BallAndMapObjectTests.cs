@@ -1,14 +1,12 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using ZennoVia.EventManager;
 using E = ZennoVia.EnumList.EVENT_TYPE;
 
 public class BallAndMapObjectTests : HostTest
 {
     const string Ball0 = "Ball0(Clone)", Hit0 = "hit Ball0(Clone) ";
 
-    static void Post(E type, object param = null) => M_EventManager.Instance.PostNotification(type, null, param);
 
     // A player past the tutorial, deck at this level, starts (at a waypoint if bestStage >= 10).
     void Play(int[] deck, int bestStage = 0, int level = 1, bool doubleCoin = false)

@@ -15,10 +15,6 @@ public class DataManagerTests : HostTest
         Engine.Frame();
     }
 
-    static void Post(EnumList.EVENT_TYPE eventType, object param = null)
-    {
-        M_EventManager.Instance.PostNotification(eventType, null, param);
-    }
 
     [Fact]
     public void ANewPlayerOwnsTwoBallsAnEmptyDeckAndOneDraw()

@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
-using ZennoVia.EventManager;
 using static ZennoVia.EnumList.EVENT_TYPE;
 
 public class DeckScreenTests : HostTest
@@ -19,7 +18,6 @@ public class DeckScreenTests : HostTest
     static double Alpha(Graphic g) { return System.Math.Round(g.color.a, 3); }
     static double BallAlpha(int ball) { return Alpha(Part(ball, 0).GetComponent<Image>()); }
 
-    static void Post(ZennoVia.EnumList.EVENT_TYPE eventType, object param = null) { M_EventManager.Instance.PostNotification(eventType, null, param); }
 
     void Relaunch() { Start(); Run("wait 3", "click TitleUI StartGame", "wait 3"); }
 

@@ -3,16 +3,11 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
-using ZennoVia.EventManager;
 
 public class GachaTests : HostTest
 {
     M_GachaUIManager Gacha { get { return Get<M_GachaUIManager>("GachaUI"); } }
 
-    static void Post(EnumList.EVENT_TYPE eventType, object param = null)
-    {
-        M_EventManager.Instance.PostNotification(eventType, null, param);
-    }
 
     /// <summary>A player past the tutorial (deck: balls 0, 1) with these coins and balls, on the deck screen.</summary>
     void Player(int coins, params int[] balls)

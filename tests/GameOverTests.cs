@@ -3,7 +3,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
-using ZennoVia.EventManager;
 
 public class GameOverTests : HostTest
 {
@@ -11,7 +10,6 @@ public class GameOverTests : HostTest
 
     static M_GameManager Game { get { return M_GameManager.Instance; } }
 
-    static void Post(EnumList.EVENT_TYPE type, object param = null) { M_EventManager.Instance.PostNotification(type, null, param); }
 
     // A player past the tutorial with ball 0 alone in the deck.
     void Player(int best = 4, bool noAds = false, bool doubleCoin = false)

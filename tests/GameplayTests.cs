@@ -2,11 +2,9 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using ZennoVia.EventManager;
 
 public class GameplayTests : HostTest
 {
-    static void Post(EnumList.EVENT_TYPE eventType, object param = null) { M_EventManager.Instance.PostNotification(eventType, null, param); }
 
     /// <summary>A player past the tutorial with this deck, best stage and level-ups, on the deck screen.</summary>
     void Enter(int[] deck, int best = 0, params int[] levelUps)

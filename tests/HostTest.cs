@@ -29,6 +29,12 @@ public abstract class HostTest : IDisposable
 
     protected static DBUser Record { get { return M_DataManager.Instance.dbUser; } }
 
+    /// <summary>Posts an event as the game's scripts do, e.g. to set up a record through its update events.</summary>
+    protected static void Post(EnumList.EVENT_TYPE eventType, object param = null)
+    {
+        ZennoVia.EventManager.M_EventManager.Instance.PostNotification(eventType, null, param);
+    }
+
     public void Dispose()
     {
         Console.SetOut(console);

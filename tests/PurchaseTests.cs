@@ -2,16 +2,11 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
-using ZennoVia.EventManager;
 
 public class PurchaseTests : HostTest
 {
     M_InGameUIManager Shop { get { return Get<M_InGameUIManager>("InGameUI"); } }
 
-    static void Post(EnumList.EVENT_TYPE eventType, object param = null)
-    {
-        M_EventManager.Instance.PostNotification(eventType, null, param);
-    }
 
     /// <summary>A player past the tutorial with the given coins, launched to the title.</summary>
     void Launch(int coins = 3000)

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
-using ZennoVia.EventManager;
 
 public class TitleTests : HostTest
 {
@@ -14,10 +13,6 @@ public class TitleTests : HostTest
         Run("wait 3");
     }
 
-    static void Post(EnumList.EVENT_TYPE eventType, object param = null)
-    {
-        M_EventManager.Instance.PostNotification(eventType, null, param);
-    }
 
     [Fact]
     public void IntroEndsWithTheButtonsInPlaceTheBestStageAndTheOffers()

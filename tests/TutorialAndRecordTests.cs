@@ -19,10 +19,6 @@ public class TutorialAndRecordTests : HostTest
 
     void Shoot() { Run("pointer TouchPanel down 600 800", "pointer TouchPanel drag 600 600", "pointer TouchPanel up 600 600"); }
 
-    static void Post(EnumList.EVENT_TYPE eventType, object param = null)
-    {
-        M_EventManager.Instance.PostNotification(eventType, null, param);
-    }
 
     [Fact]
     public void ANewPlayerIsLedFromTheDeckThroughOneStageAndTheGachaBackToTheDeck()
