@@ -52,11 +52,6 @@ namespace UnityEngine
             Input.EndFrame();
         }
 
-        public static void Run(float seconds)
-        {
-            for (int i = 0, n = (int)Math.Round(seconds / FrameTime); i < n; i++) Frame();
-        }
-
         public static void Reset()
         {
             foreach (var g in objects) { g.destroyed = true; foreach (var c in g.components) c.destroyed = true; }
@@ -187,7 +182,6 @@ namespace UnityEngine
     public class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour owner;
-        internal readonly IEnumerator routine;
         readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal bool done;
         object waitFor;
@@ -197,7 +191,6 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner;
-            this.routine = routine;
             stack.Push(routine);
         }
 
