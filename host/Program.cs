@@ -93,21 +93,24 @@ public static class Program
             Console.WriteLine(target.name + " is not interactable");
             return null;
         }
-        foreach (var c in target.GetComponents<MonoBehaviour>())
+        for (var t = target.transform; t != null; t = t.parent)
         {
-            var m = c.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
-                .FirstOrDefault(x => x.Name == method && x.GetParameters().Length == (arg == null ? 0 : 1));
-            if (m == null) continue;
-            object[] args = arg == null ? null : new[] { Convert.ChangeType(arg, m.GetParameters()[0].ParameterType, CultureInfo.InvariantCulture) };
-            try
+            foreach (var c in t.gameObject.GetComponents<MonoBehaviour>())
             {
-                object result = m.Invoke(c, args);
-                if (result is System.Collections.IEnumerator routine) c.StartCoroutine(routine);
-                return result;
-            }
-            catch (TargetInvocationException e)
-            {
-                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+                var m = c.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
+                    .FirstOrDefault(x => x.Name == method && x.GetParameters().Length == (arg == null ? 0 : 1));
+                if (m == null) continue;
+                object[] args = arg == null ? null : new[] { Convert.ChangeType(arg, m.GetParameters()[0].ParameterType, CultureInfo.InvariantCulture) };
+                try
+                {
+                    object result = m.Invoke(c, args);
+                    if (result is System.Collections.IEnumerator routine) c.StartCoroutine(routine);
+                    return result;
+                }
+                catch (TargetInvocationException e)
+                {
+                    System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+                }
             }
         }
         throw new ArgumentException(target.name + " has no public method " + method);

@@ -716,9 +716,9 @@ public class M_GachaUIManager : MonoBehaviour {
                 break;
         }
 
-        // This reads the live level, which already includes every draw of this batch, so a ball
-        // drawn twice on its first ever pull shows the level label both times rather than NEW.
-        if (M_DataManager.Instance.dbUser.ballLevel[tmpGainBall.index] == 1)
+        // NEW is decided from the snapshot level shown at this reveal, so a ball drawn twice on its
+        // first ever pull shows NEW first and the level label after.
+        if (beforeGachaBallLevel[tmpGainBall.index] == 1)
         {
             levelLabel.SetActive(false);
             newLabel.SetActive(true);

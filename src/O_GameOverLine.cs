@@ -8,7 +8,7 @@ public class O_GameOverLine : MonoBehaviour {
 	/// </summary>
 	public void OnTriggerEnter2D(Collider2D col){
 		if(col.tag.Equals("PlayerBall")){
-			M_EventManager.Instance.PostNotification (EnumList.EVENT_TYPE.DIE_BALL, this, false);
+			M_EventManager.Instance.PostNotification (EnumList.EVENT_TYPE.DIE_BALL, this, col.gameObject.layer == (int)EnumList.LAYER_NAME.REVIVE_BALL);
 
 			col.gameObject.SetActive (false);		
 		}

@@ -108,12 +108,14 @@ public class BallAndMapObjectTests : HostTest
         Assert.Equal(new Vector2(-velocity.x, velocity.y), ball.velocity);
     }
 
-    [Fact]
-    public void TheReviveBallComesBackOnceWhenItWasTheTurnsLastBall()
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void TheReviveBallComesBackOnceWhenItWasTheTurnsLastBall(bool onTheLine)
     {
         Play(new[] { 22, 0 });
         Shoot();
-        Run("wait 3.6");
+        Run(onTheLine ? new[] { "wait 0.5", "hit Ball22(Clone) GameOverLine", "wait 3.1" } : new[] { "wait 3.6" });
         Assert.True(Find("Ball22(Clone)").activeSelf && M_GameManager.Instance.isShot && Turns == 2);
         Run("wait 3");
         Assert.True(Turns == 1 && Find(Ball0).activeSelf);
@@ -268,5 +270,18 @@ public class BallAndMapObjectTests : HostTest
         Assert.Equal(rest, camera.position);
         Run(Hit0 + "Block1", "wait 0.05");
         Assert.Equal(rest, camera.position);
+    }
+
+    [Fact]
+    public void HardHitsBeyondTheParticlePoolLogTheScriptErrorAndTheFrameGoesOn()
+    {
+        Play(new[] { 0 });
+        Shoot(0, 600);
+        for (int i = 0; i < 11; i++) Run(Hit0 + "CameraRange1");
+        float time = Time.time;
+        Run("wait 1");
+        Assert.Equal(time + 1, Time.time, 3);
+        Assert.Contains("Exception: System.NullReferenceException", output.ToString());
+        Assert.Equal(0, Active("BallParticle(Clone)"));
     }
 }

@@ -101,10 +101,12 @@ public class DeckScreenTests : HostTest
     {
         Open(649, levelUps: new[] { 0, 0 });
         Assert.True(Deck.upgradeBallInfoUpgradeButton.GetComponent<Button>().enabled);
-        Run(D + "ClickUpgradeBall", "wait 0.5");
+        Run("click upgradeBallInfoUpgradeButton ClickUpgradeBall", "wait 0.5");
         Assert.Equal(new[] { "lv. 4", "400", "399" }, new[] { LvText(0), Deck.upgradeBallInfoUpgradeButtonCoinText, Ui.coinText }.Select(t => t.text));
         Assert.False(Deck.upgradeBallInfoUpgradeButton.GetComponent<Button>().enabled);
         Assert.Equal(0.5, Alpha(Deck.upgradeButtonElement1));
+        Run("click upgradeBallInfoUpgradeButton ClickUpgradeBall", "wait 0.5");
+        Assert.Equal("399", Ui.coinText.text);
         Start();
         Assert.Equal(new[] { 4, 399 }, new[] { Record.ballLevel[0], Record.nowCoin });
     }

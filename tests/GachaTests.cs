@@ -55,6 +55,8 @@ public class GachaTests : HostTest
         Assert.True(ui.gacha1Button.interactable && ui.Gacha1ButtonX1Text.color.a == 1);
         Assert.False(ui.gacha10Button.interactable);
         Assert.Equal(0.3f, ui.Gacha10ButtonX10Text.color.a, 3);
+        Run("click gacha10Button ClickGachaInsert10");
+        Assert.Equal(VarList.gacha1Coin + 1, Record.nowCoin);
         Color first = ui.topText[0].color;
         Run("wait 0.2");
         Assert.NotEqual(first, ui.topText[0].color);
@@ -67,7 +69,7 @@ public class GachaTests : HostTest
         var ui = Gacha;
         var before = (int[])Record.ballLevel.Clone();
         int kicks = M_SoundManager.Instance.kick.playCount;
-        Run("click GachaUI ClickGachaInsert1");
+        Run("click gacha1Button ClickGachaInsert1");
         Assert.Equal(VarList.gacha10Coin - 1, Record.nowCoin);
         Assert.False(ui.gacha10Button.interactable);
         Assert.True(Find("InsertCoin(Clone)").activeSelf);
@@ -102,7 +104,7 @@ public class GachaTests : HostTest
         var ui = Gacha;
         var before = (int[])Record.ballLevel.Clone();
         Random.InitState(1);
-        Run("click GachaUI ClickGachaInsert10", "wait 6");
+        Run("click gacha10Button ClickGachaInsert10", "wait 6");
         Assert.Equal(0, Record.nowCoin);
         var shown = new int[before.Length];
         for (int i = 0; i < 10; i++)
@@ -111,11 +113,12 @@ public class GachaTests : HostTest
             int ball = System.Array.IndexOf(ui.ballSprite, ui.gachaBallImage.sprite);
             shown[ball]++;
             Assert.Equal("LV " + (before[ball] + shown[ball]), ui.nowLevelLabelText.text);
+            Assert.Equal(before[ball] + shown[ball] == 1, ui.newLabel.activeSelf && !ui.levelLabel.activeSelf);
             Assert.True(ui.gainBallList[i].gameObject.activeSelf);
             Assert.Equal(ui.gachaBallImage.sprite, ui.gainBallList[i].sprite);
         }
         Assert.Equal(Record.ballLevel, before.Select((level, i) => level + shown[i]));
-        Assert.Contains(shown, n => n > 1);
+        Assert.Contains(shown.Select((n, ball) => n > 1 && before[ball] == 0), twiceNew => twiceNew);
         Run("click GachaUI ClickGachaOk");
         Assert.False(ui.gainCanvas.activeSelf);
     }

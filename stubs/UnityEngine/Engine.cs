@@ -137,10 +137,16 @@ namespace UnityEngine
             }
             catch (TargetInvocationException e)
             {
-                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
-                throw;
+                LogException(e.InnerException);
+                return;
             }
             if (result is IEnumerator routine) b.StartCoroutine(routine);
+        }
+
+        /// <summary>A script's exception is logged and the frame goes on, as the player does.</summary>
+        internal static void LogException(Exception e)
+        {
+            Console.Out.WriteLine("Exception: " + e);
         }
     }
 
@@ -218,7 +224,7 @@ namespace UnityEngine
                 IEnumerator top = stack.Peek();
                 bool moved;
                 try { moved = top.MoveNext(); }
-                catch { done = true; throw; }
+                catch (Exception e) { done = true; Engine.LogException(e); return; }
                 if (!moved)
                 {
                     stack.Pop();
