@@ -653,6 +653,10 @@ public class M_InGameUIManager : MonoBehaviour, IEventListener
     public void AnotherFace()
     {
         StopCoroutine(faceCor);
+        // The stopped face never hides its own image, so every face is hidden here.
+        inAppWink.SetActive(false);
+        inAppHappy.SetActive(false);
+        inAppLove.SetActive(false);
         // Replaces the wink loop with one happy or love face. HappyOrLove restarts Wink after 3
         // seconds.
         faceCor = StartCoroutine(HappyOrLove());
@@ -1052,9 +1056,12 @@ public class M_InGameUIManager : MonoBehaviour, IEventListener
         {
             // Lerp eases the shown coin count toward the real one. At 60 fps t is about 0.33, so
             // going from 0 to 100 shows 33, then 55, and so on. The int cast truncates, so the
-            // last few steps could stall; snapping once within 5 ends the animation.
+            // last few steps could stall, and at a high frame rate a step can move nothing;
+            // snapping once within 5, or once a step of running time moved nothing, ends the
+            // animation.
+            int lastMarkCoin = markCoin;
             markCoin = (int)Mathf.Lerp(markCoin, realCoin, (Time.deltaTime * 20));
-            if (Mathf.Abs(realCoin - markCoin) < 5)
+            if (Mathf.Abs(realCoin - markCoin) < 5 || (markCoin == lastMarkCoin && Time.deltaTime > 0))
             {
                 markCoin = realCoin;
             }
@@ -1524,8 +1531,6 @@ public class M_InGameUIManager : MonoBehaviour, IEventListener
             {
                 StopCoroutine(activeReturnCor);
             }
-        
-            StartCoroutine(ExcuseReturnCor());
         }
 
         // Freezes gameplay for the button punch. Waits below use real time and tweens use

@@ -89,7 +89,7 @@ public class M_ThirdPartyManager : MonoBehaviour {
 		Percent.CrossPromotion.instance.onLoadData += LoadExtraData;
 
 		IronSourceEvents.onInterstitialAdShowSucceededEvent += InterstitialShowSuccess;
-		IronSourceEvents.onInterstitialAdShowSucceededEvent += InterstitialSuccess;
+		IronSourceEvents.onInterstitialAdReadyEvent += InterstitialSuccess;
 		IronSourceEvents.onInterstitialAdLoadFailedEvent += InterstitialLoadFail;
 		IronSourceEvents.onInterstitialAdShowFailedEvent += InterstitialShowFail;
 		IronSourceEvents.onInterstitialAdClosedEvent += InterstitialClosed;

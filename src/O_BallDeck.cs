@@ -359,6 +359,7 @@ public class O_BallDeck : MonoBehaviour {
                     DropDragInDragDeck(isPointerEnterInDeckIndex);
                 }
                 nowSelectDeckIndex = -1;
+                isPointerEnterInDeckIndex = -1;
                 UpdateDeck();
                 InitDeckArea();
             }

@@ -99,9 +99,10 @@ public class O_BallParticleManager : MonoBehaviour {
 			break;
 		}
 
-		// tmpObj is whatever TryGetNextObject handed out; the coroutine deactivates it, which
-		// returns it to the pool for reuse.
-		StartCoroutine (BallParticle (tmpObj));
+		// tmpObj is whatever TryGetNextObject handed out, or null when the pool had none free; the
+		// coroutine deactivates it, which returns it to the pool for reuse.
+		if (tmpObj != null)
+			StartCoroutine (BallParticle (tmpObj));
 	}
 
 	/// <summary>

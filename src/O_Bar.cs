@@ -10,6 +10,11 @@ public class O_Bar : MonoBehaviour {
 	public float moveDist;
 	public float duringTime;
 	public bool isVertical;
+	private Vector3 firstLocalPosition;
+
+	void Awake(){
+		firstLocalPosition = transform.localPosition;
+	}
 
 	/// <summary>
 	/// Travels moveDist from the position at enable time and back, taking duringTime each way,
@@ -30,10 +35,12 @@ public class O_Bar : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Kills the loop so re-enabling does not stack a second tween from a shifted start position.
+	/// Kills the loop and puts the bar back where it started, so re-enabling neither stacks a
+	/// second tween nor starts from a shifted position.
 	/// </summary>
 	void OnDisable(){
 		transform.DOKill ();
+		transform.localPosition = firstLocalPosition;
 	}
 
 }

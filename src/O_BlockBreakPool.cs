@@ -25,9 +25,8 @@ public class O_BlockBreakPool : MonoBehaviour {
 
 	void OnBlockBreakParticle(Vector3 param){
 		GameObject tmp;
-		blockBreakParticleParent.TryGetNextObject (param, Quaternion.identity, out tmp);
-
-		StartCoroutine (BlockBreakParticle (tmp));
+		if (blockBreakParticleParent.TryGetNextObject (param, Quaternion.identity, out tmp))
+			StartCoroutine (BlockBreakParticle (tmp));
 	}
 
 	public IEnumerator BlockBreakParticle(GameObject param){

@@ -106,15 +106,14 @@ public class O_ChangAngle : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Started only when not already flashing, so containBallCount is raised just then; balls
-	/// entering during a flash do not add to it.
+	/// Started only when not already flashing; every held ball adds to containBallCount in
+	/// ShotBall.
 	/// </summary>
 	public IEnumerator ShowColor(){
 
 		transform.DOKill ();
 		transform.DOPunchScale (Vector3.one * 0.2f, 0.05f, 1, 1).SetLoops (-1);
 
-		containBallCount++;
 		isNowShow = true;
 
 		var tmpColorIndex = 0;
@@ -143,6 +142,7 @@ public class O_ChangAngle : MonoBehaviour {
 	}
 
 	public IEnumerator ShotBall(O_Ball tmpBall){
+		containBallCount++;
 		if (!isNowShow) {
 			StartCoroutine (ShowColor ());
 		}
@@ -173,8 +173,8 @@ public class O_ChangAngle : MonoBehaviour {
 		soundManager.changeAngleShot.Play ();
 
 		containBallCount--;
-		// The reset uses <= because the count can fall below zero when balls entered during a
-		// flash.
+		// The reset uses <= because the count can fall below zero when a return zeroed it while
+		// another held ball was still waiting.
 		if (containBallCount <= 0) {
 
 			isNowShow = false;

@@ -26,9 +26,9 @@ public class O_ClearParticlePool : MonoBehaviour
     private void OnClearBallParticle(Vector3 param)
     {
         GameObject tmpObj = null;
-        // If the pool is exhausted, tmpObj stays null and BallParticle will throw on SetActive.
-        ballParticleParent.TryGetNextObject(param, Quaternion.identity,out tmpObj);
-        StartCoroutine(BallParticle(tmpObj));
+        // If the pool is exhausted, no particle is shown.
+        if (ballParticleParent.TryGetNextObject(param, Quaternion.identity,out tmpObj))
+            StartCoroutine(BallParticle(tmpObj));
     }
 
     public IEnumerator BallParticle(GameObject param)

@@ -650,15 +650,13 @@ public class O_GameFlow : MonoBehaviour
                 }
                 else
                 {
-                    // Past the cap, the index is drawn over bossMapList.Length but then used to
-                    // index specialMapList. That only holds while specialMapList has at least that
-                    // many entries.
-                    randNum = UnityEngine.Random.Range(0, bossMapList.Length);
+                    // Past the cap, any special map but the one played last is drawn.
+                    randNum = UnityEngine.Random.Range(0, specialMapList.Length);
                 }
 
                 while (beforeCreateSpecialMapIndex == randNum)
                 {
-                    randNum = UnityEngine.Random.Range(0, bossMapList.Length);
+                    randNum = UnityEngine.Random.Range(0, specialMapList.Length);
                 }
                 beforeCreateSpecialMapIndex = randNum;
 

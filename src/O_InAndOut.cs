@@ -15,7 +15,6 @@ public class O_InAndOut : MonoBehaviour {
 	private Transform colorCircle;
 	private Vector3 firstScale;
 	private Transform trans;
-	private Vector2 beforeVelocity;
 	public int index;
 
 	#region 이벤트 핸들러 관련
@@ -117,8 +116,8 @@ public class O_InAndOut : MonoBehaviour {
 		trans.DORotate (new Vector3(0, 0, 1500), 0.9f, RotateMode.WorldAxisAdd).SetEase (Ease.OutExpo);
 
 		Rigidbody2D tmpRigid = tmpBall.GetComponent<Rigidbody2D> ();
-		// Captured before the velocity is zeroed and passed on inside InAndOutInfo.
-		beforeVelocity = tmpRigid.velocity;
+		// Captured per ball before the velocity is zeroed and passed on inside InAndOutInfo.
+		Vector2 beforeVelocity = tmpRigid.velocity;
 		tmpRigid.gravityScale = 0;
 		tmpRigid.velocity = Vector2.zero;
 		tmpRigid.transform.DOMove (trans.position, 0.2f);

@@ -21,6 +21,15 @@ public class O_InAppUniquePakage : MonoBehaviour {
 	}
 
 	/// <summary>
+	/// Restarts the loop that OnDisable stopped; the first start is left to Start.
+	/// </summary>
+	private void OnEnable () {
+		if (cor != null) {
+			cor = StartCoroutine (Show ());
+		}
+	}
+
+	/// <summary>
 	/// Loops forever: fades children in one by one, fadeCoolTime apart, holds coolTime, fades them
 	/// out the same way, holds again. E.g. 3 children, 0.2s apart and 1s hold: all fading in by
 	/// 0.6s, fade-out starts at 1.6s.

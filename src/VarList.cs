@@ -56,7 +56,7 @@ public static class VarList
             divideValue = VarList.blockColorChangeGap;
         }
 
-        int colorCountForDamageToElement = hp / (int)divideValue;
+        int colorCountForDamageToElement = (int)(hp / divideValue);
         float changeColorGap = hp % divideValue;
 
         int a = colorCountForDamageToElement;

@@ -273,15 +273,14 @@ public class BallAndMapObjectTests : HostTest
     }
 
     [Fact]
-    public void HardHitsBeyondTheParticlePoolLogTheScriptErrorAndTheFrameGoesOn()
+    public void HardHitsBeyondTheParticlePoolShowWhatThePoolHolds()
     {
         Play(new[] { 0 });
         Shoot(0, 600);
         for (int i = 0; i < 11; i++) Run(Hit0 + "CameraRange1");
-        float time = Time.time;
+        Assert.Equal(10, Active("BallParticle(Clone)"));
         Run("wait 1");
-        Assert.Equal(time + 1, Time.time, 3);
-        Assert.Contains("Exception: System.NullReferenceException", output.ToString());
+        Assert.DoesNotContain("Exception", output.ToString());
         Assert.Equal(0, Active("BallParticle(Clone)"));
     }
 }

@@ -34,8 +34,7 @@ public class DeckScreenTests : HostTest
 
     void Drop(string pickUp, int slot)
     {
-        Run(pickUp, D + "PointerEnterDeck " + slot, "wait 0.05", D + "DropDrag " + slot,
-            D + "PointerExitDeck " + slot, "pointer BallDeck up 600 1500", "wait 0.05");
+        Run(pickUp, D + "PointerEnterDeck " + slot, "wait 0.05", D + "DropDrag " + slot, "pointer BallDeck up 600 1500", "wait 0.05");
     }
 
     [Fact]
@@ -120,10 +119,10 @@ public class DeckScreenTests : HostTest
         Drop(D + "PointerDownInDeck 1", 4);
         Assert.Equal(new[] { -1, -1, -1, 0, 1 }, Record.nowBallDeck);
         Assert.Equal("Ball1", Deck.ballImage[4].sprite.name);
-        Run(D + "PointerDownInDeck 3", "wait 0.05", D + "PointerExitDeck 3", "wait 0.05", Outside, "wait 0.05");
-        Assert.Equal(new[] { -1, -1, -1, -1, 1 }, Record.nowBallDeck);
-        Assert.True(Deck.startButton.interactable);
         Run(D + "ClickDeckBallUnequip 4");
+        Assert.Equal(new[] { -1, -1, -1, 0, -1 }, Record.nowBallDeck);
+        Assert.True(Deck.startButton.interactable);
+        Run(D + "PointerDownInDeck 3", "wait 0.05", D + "PointerExitDeck 3", "wait 0.05", Outside, "wait 0.05");
         Assert.False(Deck.startButton.interactable || Deck.wayPointStartButton.interactable);
         Assert.Equal(new[] { 0.2, 0.2 }, new[] { Alpha(Deck.startButtonBack), Alpha(Deck.wayPointStartButtonBack) });
         Start();
@@ -138,9 +137,9 @@ public class DeckScreenTests : HostTest
         Run(D + "PointerDownInDeck 0", "wait 0.05", D + "PointerExitDeck 0", D + "PointerEnterDeck 2", "wait 0.05",
             D + "PointerExitDeck 2", "wait 0.05", Outside, "wait 0.05");
         Assert.Equal(Slot2Only, Record.nowBallDeck);
-        // a tap on slot 2, then ball 0 dragged from the list and let go in the list
+        // a tap on slot 2, then ball 0 dragged from the list across slot 2 and let go in the list
         Run(D + "PointerDownInDeck 2", D + "PointerExitDeck 2", "pointer BallDeck up 600 1500", "wait 0.05");
-        Run(D + "BeginDrag 0", "wait 0.05", Outside, "wait 0.05");
+        Run(D + "BeginDrag 0", D + "PointerEnterDeck 2", "wait 0.05", D + "PointerExitDeck 2", "wait 0.05", Outside, "wait 0.05");
         Assert.Equal(Slot2Only, Record.nowBallDeck);
         Drop(D + "BeginDrag 5", 0);
         Assert.Equal(Slot2Only, Record.nowBallDeck);

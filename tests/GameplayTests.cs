@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -162,7 +163,9 @@ public class GameplayTests : HostTest
         Assert.Equal(Color.white, timer.color);
         while (timer.text != "5") Engine.Frame();
         Assert.Equal(Color.red, timer.color);
+        int clicks = M_SoundManager.Instance.click.playCount;
         Run("click InGameUI ClickReturnButton", "wait 1");
+        Assert.Equal(clicks + 1, M_SoundManager.Instance.click.playCount);
         Assert.True(Ball(20).GetComponent<O_Ball>().isReturn);
         Run("wait 4");
         Assert.False(Ball(20).activeSelf);
@@ -198,6 +201,18 @@ public class GameplayTests : HostTest
         BreakAll(Ball(0));
         Run("wait 2");
         Assert.Equal(2, M_GameManager.Instance.nowStage);
+        // Stage 56 stands for a long run: stage 57 is past the run's cap of special stages, and
+        // any special map may be drawn there.
+        var flow = Get<O_GameFlow>("GameFlow");
+        typeof(O_GameFlow).GetField("nowStage", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(flow, 56);
+        Run("wait 3");
+        Shoot();
+        BreakAll(Ball(0));
+        int seed = 0, draw;
+        do Random.InitState(++seed); while ((draw = Random.Range(0, flow.specialMapList.Length)) < flow.bossMapList.Length);
+        Random.InitState(seed);
+        Run("wait 5");
+        Assert.Equal(flow.specialMapList[draw].name + "(Clone)", Map.gameObject.name);
         Enter(new[] { 0 }, 12);
         Post(EnumList.EVENT_TYPE.UPDATE_DB_IS_BUY_NO_ADS, true);
         Play("ClickWayPointStart");

@@ -1,4 +1,4 @@
-// Stand-in for the IronSource ads plug-in: init and loading are reported, an interstitial shows and closes, a rewarded video is always available, shows, rewards and closes.
+// Stand-in for the IronSource ads plug-in: init is reported, an interstitial loads ready, shows and closes, a rewarded video is always available, shows, rewards and closes.
 using System;
 
 public class IronSource
@@ -20,6 +20,7 @@ public class IronSource
     public void loadInterstitial()
     {
         Console.WriteLine("[Ads] loaded an interstitial");
+        IronSourceEvents.RaiseInterstitialReady();
     }
 
     public void showInterstitial()
@@ -42,6 +43,7 @@ public class IronSource
 
 public static class IronSourceEvents
 {
+    public static event Action onInterstitialAdReadyEvent;
     public static event Action onInterstitialAdShowSucceededEvent;
     public static event Action<IronSourceError> onInterstitialAdLoadFailedEvent;
     public static event Action<IronSourceError> onInterstitialAdShowFailedEvent;
@@ -53,6 +55,11 @@ public static class IronSourceEvents
     internal static void RaiseAvailability(bool available)
     {
         onRewardedVideoAvailabilityChangedEvent?.Invoke(available);
+    }
+
+    internal static void RaiseInterstitialReady()
+    {
+        onInterstitialAdReadyEvent?.Invoke();
     }
 
     internal static void RaiseInterstitial()
@@ -69,6 +76,7 @@ public static class IronSourceEvents
 
     internal static void Reset()
     {
+        onInterstitialAdReadyEvent = null;
         onInterstitialAdShowSucceededEvent = null;
         onInterstitialAdLoadFailedEvent = null;
         onInterstitialAdShowFailedEvent = null;
