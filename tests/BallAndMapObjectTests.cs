@@ -34,14 +34,6 @@ public class BallAndMapObjectTests : HostTest
         }
     }
 
-    // A seed whose next Random.Range(0, n) is a wanted draw.
-    static void Seed(int n, System.Predicate<int> wanted)
-    {
-        int seed = 0;
-        do Random.InitState(++seed); while (!wanted(Random.Range(0, n)));
-        Random.InitState(seed);
-    }
-
     void Shoot(int dx = 0, int dy = 200)
     {
         string to = (600 - dx) + " " + (1000 - dy);

@@ -35,12 +35,7 @@ public class GameOverTests : HostTest
     }
 
     // A seed that makes the next draw, the game over's reward, give index.
-    static void Seed(int index)
-    {
-        int seed = 0;
-        do UnityEngine.Random.InitState(++seed); while (UnityEngine.Random.Range(0, 3) != index);
-        UnityEngine.Random.InitState(seed);
-    }
+    static void Seed(int index) { Seed(3, d => d == index); }
 
     void CloseOffer(int index)
     {

@@ -208,9 +208,8 @@ public class GameplayTests : HostTest
         Run("wait 3");
         Shoot();
         BreakAll(Ball(0));
-        int seed = 0, draw;
-        do Random.InitState(++seed); while ((draw = Random.Range(0, flow.specialMapList.Length)) < flow.bossMapList.Length);
-        Random.InitState(seed);
+        int draw = 0;
+        Seed(flow.specialMapList.Length, d => (draw = d) >= flow.bossMapList.Length);
         Run("wait 5");
         Assert.Equal(flow.specialMapList[draw].name + "(Clone)", Map.gameObject.name);
         Enter(new[] { 0 }, 12);

@@ -27,6 +27,14 @@ public abstract class HostTest : IDisposable
 
     protected static T Get<T>(string name) { return Find(name).GetComponent<T>(); }
 
+    /// <summary>Seeds the engine's random numbers so that the next Random.Range(0, n) is a wanted draw.</summary>
+    protected static void Seed(int n, Predicate<int> wanted)
+    {
+        int seed = 0;
+        do UnityEngine.Random.InitState(++seed); while (!wanted(UnityEngine.Random.Range(0, n)));
+        UnityEngine.Random.InitState(seed);
+    }
+
     protected static DBUser Record { get { return M_DataManager.Instance.dbUser; } }
 
     /// <summary>Posts an event as the game's scripts do, e.g. to set up a record through its update events.</summary>
