@@ -64,12 +64,12 @@ public class M_ThirdPartyManager : MonoBehaviour {
 	}
 
 	public void ShowLeaderBoard () {
-		// 23. 11 리더보드 UI 보여주기
+		// 리더보드 UI 보여주기
 		Singleton<UM_GameServiceManager>.Instance.ShowLeaderBoardsUI ();
 	}
 
 	public void ShowAchievement () {
-		// 23. 12 업적 UI 보여주기
+		// 업적 UI 보여주기
 		Singleton<UM_GameServiceManager>.Instance.ShowAchievementsUI ();
 	}
 
