@@ -44,7 +44,6 @@ public class M_ThirdPartyManager : MonoBehaviour {
 	}
 
 	void Start () {
-		string deviceUniqueIdentifier = SystemInfo.deviceUniqueIdentifier;
 		ADInit ();
 		GameServiceInit ();
 		InAppInit ();
@@ -119,12 +118,12 @@ public class M_ThirdPartyManager : MonoBehaviour {
 		Debug.Log("AdLogInterstitialSuccess");
 	}
 
-	public void InterstitialLoadFail(IronSourceError a) {
-		Debug.Log("AdLogInterstitialSuccess" + a);
+	public void InterstitialLoadFail(IronSourceError error) {
+		Debug.Log("AdLogInterstitialSuccess" + error);
 	}
 
-	public void InterstitialShowFail(IronSourceError a) {
-		Debug.Log("AdLogInterstitialSuccess" + a);
+	public void InterstitialShowFail(IronSourceError error) {
+		Debug.Log("AdLogInterstitialSuccess" + error);
 	}
 
 
@@ -143,12 +142,6 @@ public class M_ThirdPartyManager : MonoBehaviour {
 	}
 
 	public void ShowInterstitialAd() {
-		string firstStr = "";
-		if (M_DataManager.Instance.dbUser.isNewUser) {
-			firstStr = "NEW";
-		} else {
-			firstStr = "UPDATE";
-		}
 		if (Percent.CrossPromotion.isInterstitialShowable () && (M_DataManager.Instance.dbUser.isBuyNoAds == false)) {
 			IronSource.Agent.showInterstitial ();
 			Percent.CrossPromotion.reportShowInterstitial ();
@@ -163,12 +156,6 @@ public class M_ThirdPartyManager : MonoBehaviour {
 
 	public void ShowRewardAd () {
 		if (IronSource.Agent.isRewardedVideoAvailable ()) {
-			string firstStr = "";
-			if (M_DataManager.Instance.dbUser.isNewUser) {
-				firstStr = "NEW";
-			} else {
-				firstStr = "UPDATE";
-			}
 			IronSource.Agent.showRewardedVideo ();
 		} else {
 			IronSource.Agent.init (SuperSonicAndroid);
@@ -178,10 +165,9 @@ public class M_ThirdPartyManager : MonoBehaviour {
 	}
 
 	void VideoAvailabilityChangedEvent (bool available) {
-		bool rewardedVideoAvailability = available;
 	}
 
-	void RewardedVideoAdRewardedEvent (IronSourcePlacement aa) {
+	void RewardedVideoAdRewardedEvent (IronSourcePlacement placement) {
 		percentTracker.triggerSeeAdsReward();
 		M_EventManager.Instance.PostNotification (ZennoVia.EnumList.EVENT_TYPE.VIDEO_REWARD, this);
 	}

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Camera (orthographic), Screen, Input (set by the host), KeyCode, SleepTimeout and SystemInfo.
+// Stand-in for UnityEngine's Camera (orthographic), Screen, Input (set by the host), KeyCode and SleepTimeout.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -63,10 +63,5 @@ namespace UnityEngine
             mouseUp = false;
             keysDown.Clear();
         }
-    }
-
-    public static class SystemInfo
-    {
-        public static string deviceUniqueIdentifier => "0123456789abcdef0123456789abcdef01234567";
     }
 }
