@@ -299,8 +299,8 @@ public class O_GameFlow : MonoBehaviour
         M_GameManager.Instance.isPossibleOneMore = false;
         // Stages whose remainder is 4 or 7 take their map from specialMapList. They store the
         // special index so OneMorePlay rebuilds the same map through CreateMap.
-        int tmpStage = nowStage % VarList.bossMapUnit;
-        if (tmpStage == 4 || tmpStage == 7)
+        int stageInBossUnit = nowStage % VarList.bossMapUnit;
+        if (stageInBossUnit == 4 || stageInBossUnit == 7)
         {
             M_GameManager.Instance.oneMoreMapIndex = beforeCreateSpecialMapIndex;
         }
@@ -544,7 +544,7 @@ public class O_GameFlow : MonoBehaviour
 
         int randNum = -2;
         GameObject tmpMap = null;
-        int bossMapUnit = tmpStage % VarList.bossMapUnit;
+        int stageInBossUnit = tmpStage % VarList.bossMapUnit;
 
         if (!M_DataManager.Instance.dbUser.isCompleTutorial && tmpStage == 1)
         //튜토리얼 유저의 스테이지1 맵은 고정
@@ -586,7 +586,7 @@ public class O_GameFlow : MonoBehaviour
             beforeCreateMapIndex = randNum;
 
         }
-        else if (bossMapUnit != 0 && bossMapUnit != 4 && bossMapUnit != 7)
+        else if (stageInBossUnit != 0 && stageInBossUnit != 4 && stageInBossUnit != 7)
         //보스 스테이지, 특수 스테이지 제외한 스테이지에서 생성되는 맵
         {
             if (isOneMore)
@@ -607,23 +607,22 @@ public class O_GameFlow : MonoBehaviour
             tmpMap = Instantiate(mapList[randNum], Vector3.zero, Quaternion.identity);
             beforeCreateMapIndex = randNum;
         }
-        else if (bossMapUnit == 4 || bossMapUnit == 7)
+        else if (stageInBossUnit == 4 || stageInBossUnit == 7)
         //특수 맵
         {
-            // The two special stages in each block of ten get consecutive slots. Example: stage 24
-            // gives 2*2+1 = 5 and stage 27 gives 2*2+2 = 6. The formula assumes
-            // VarList.bossMapUnit is 10, so stages ending in 4 and 7 are the special ones.
-            int curMapCount = ((tmpStage / 10) * 2); // x2 + 0
-            if(bossMapUnit == 4)
+            // The two special stages in each block of bossMapUnit stages get consecutive slots.
+            // Example with bossMapUnit 10: stage 24 gives 2*2+1 = 5 and stage 27 gives 2*2+2 = 6.
+            int curMapCount = ((tmpStage / VarList.bossMapUnit) * 2); // x2 + 0
+            if(stageInBossUnit == 4)
             {//x2+1
                 curMapCount++;
             }
-            else if(bossMapUnit == 7)
+            else if(stageInBossUnit == 7)
             {//x2+2
                 curMapCount+=2;
             }
 
-            int startMapCount = ((startStage / 10) * 2);
+            int startMapCount = ((startStage / VarList.bossMapUnit) * 2);
             if(curMapCount - startMapCount <= specialMapList.Length)
             {
                 //매뉴버, 벽뚫, 공복제 와 나머지 3종류 
@@ -672,7 +671,7 @@ public class O_GameFlow : MonoBehaviour
             // Boss stages cycle through bossMapList in order. Example with bossMapUnit 10 and
             // three boss maps: stage 10 gives repeat 0 and map 0, stage 40 gives repeat 3 and map
             // 0 again.
-            int repeatCount = ((int)tmpStage / VarList.bossMapUnit) - 1;
+            int repeatCount = (tmpStage / VarList.bossMapUnit) - 1;
             randNum = repeatCount % bossMapList.Length;
             tmpMap = Instantiate(bossMapList[randNum], Vector3.zero, Quaternion.identity);
 
@@ -820,8 +819,7 @@ public class O_GameFlow : MonoBehaviour
     {
         if (!inAndOutDic.ContainsKey(param))
         {
-            List<Transform> tmpList = new List<Transform>();
-            inAndOutDic.Add(param, tmpList);
+            inAndOutDic.Add(param, new List<Transform>());
         }
         inAndOutDic[param].Add(sender.transform);
     }
