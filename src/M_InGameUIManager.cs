@@ -12,7 +12,7 @@ public class M_InGameUIManager : MonoBehaviour, IEventListener
 {
     public Transform checkPointText;
     string newOrUpdateStrig;
-    bool isScore500Up;
+    bool isWayPointStartOpen;
 
     public O_ClickEffect startButton;
     public O_ClickEffect wayPointStartButton;
@@ -228,7 +228,7 @@ public class M_InGameUIManager : MonoBehaviour, IEventListener
     private int rewardCoinAmount;
 
     private Coroutine activeReturnCor;
-    private Coroutine excuteReturnCor;
+    private Coroutine executeReturnCor;
     
     public Text returnTimerText;
     public Image returnTimerImage;
@@ -576,7 +576,7 @@ public class M_InGameUIManager : MonoBehaviour, IEventListener
         yield return new WaitForSeconds(0.2f);
 
         // 버튼 턴
-        if (isScore500Up)
+        if (isWayPointStartOpen)
         {
             upgradeWayPointStartButton.DOLocalMove(upgradeWayPointStartButtonPos.localPosition, 0.3f).SetEase(Ease.OutBack);
         }
@@ -625,7 +625,7 @@ public class M_InGameUIManager : MonoBehaviour, IEventListener
         yield return new WaitForSeconds(0.1f);
         upgradeInAppButton.DOLocalMove(upgradeInAppButtonFirstPos, 0.3f).SetEase(Ease.InBack);
         yield return new WaitForSeconds(0.07f);
-        if (isScore500Up)
+        if (isWayPointStartOpen)
         {
             upgradeWayPointStartButton.DOLocalMove(upgradeWayPointStartButtonFirstPos, 0.3f).SetEase(Ease.InBack);
         }
@@ -919,7 +919,7 @@ public class M_InGameUIManager : MonoBehaviour, IEventListener
         // Fraction of the stage's total HP already removed, in 0..1. nowHp 30 of allHp 120 gives
         // 0.75. allHp must be above zero, because the float division does not throw and would give
         // NaN or Infinity.
-        float tmpGauge = ((float) allHp - (float) nowHp) / (float) allHp;
+        float tmpGauge = (allHp - nowHp) / (float) allHp;
         return UpdateScore(nowStage, tmpGauge);
     }
 
@@ -927,9 +927,9 @@ public class M_InGameUIManager : MonoBehaviour, IEventListener
     {
         // Each earlier stage adds one full stageScoreUnit and the current stage adds its cleared
         // fraction. With stageScoreUnit 100, stage 3 at gauge 0.75 gives 200 + 75 = 275.
-        int tmpScore1 = (nowStage - 1) * VarList.stageScoreUnit;
-        int tmpScore2 = (int) (tmpGauge * VarList.stageScoreUnit);
-        int tmpScore = tmpScore1 + tmpScore2;
+        int clearedStageScore = (nowStage - 1) * VarList.stageScoreUnit;
+        int nowStageScore = (int) (tmpGauge * VarList.stageScoreUnit);
+        int tmpScore = clearedStageScore + nowStageScore;
         
         stageText.text =  tmpScore.ToString();
 
@@ -1133,25 +1133,25 @@ public class M_InGameUIManager : MonoBehaviour, IEventListener
         }
         
         // The waypoint start is unlocked only once bestStage reaches one full boss block measured
-        // in score units. isScore500Up records which of the two buttons is showing, so the slide
-        // tweens move the visible one.
+        // in score units. isWayPointStartOpen records which of the two buttons is showing, so the
+        // slide tweens move the visible one.
         if (M_DataManager.Instance.dbUser.bestStage >= (VarList.bossMapUnit * VarList.stageScoreUnit))
         {
             // Whole boss blocks reached. For example, with bossMapUnit 10, stageScoreUnit 50 and
-            // bestStage 1200, tmpB is 2 and the waypoint label reads "21 stage", the first stage
-            // after the last completed block.
-            int tmpB = M_DataManager.Instance.dbUser.bestStage / (VarList.bossMapUnit * VarList.stageScoreUnit);
-            wayPointStageText.text = (tmpB * VarList.bossMapUnit + 1) + " " + "stage";
+            // bestStage 1200, bossUnitCount is 2 and the waypoint label reads "21 stage", the first
+            // stage after the last completed block.
+            int bossUnitCount = M_DataManager.Instance.dbUser.bestStage / (VarList.bossMapUnit * VarList.stageScoreUnit);
+            wayPointStageText.text = (bossUnitCount * VarList.bossMapUnit + 1) + " " + "stage";
             
             upgradeWayPointStartButton.gameObject.SetActive(true);
             upgradeWayPointStartButtonLock.gameObject.SetActive(false);
-            isScore500Up = true;
+            isWayPointStartOpen = true;
         }
         else
         {
             upgradeWayPointStartButton.gameObject.SetActive(false);
             upgradeWayPointStartButtonLock.gameObject.SetActive(true);
-            isScore500Up = false;
+            isWayPointStartOpen = false;
         }
 
         if (M_DataManager.Instance.dbUser.isNewUser)
@@ -1306,12 +1306,12 @@ public class M_InGameUIManager : MonoBehaviour, IEventListener
         // Progress within the current boss block. Dividing by bossMapUnit - 1 makes the last stage
         // of a block fill the bar to 1. With bossMapUnit 10, param 1 gives 0, param 10 gives 1,
         // and param 11 starts again at 0. bossMapUnit must be above 1.
-        int tmpI = (param - 1) % VarList.bossMapUnit;
-        float tmpH = (float)tmpI / (float)(VarList.bossMapUnit - 1);
+        int stageInBossUnit = (param - 1) % VarList.bossMapUnit;
+        float progress = (float)stageInBossUnit / (VarList.bossMapUnit - 1);
 
         allBlockHpGauge.DOKill();
-        allBlockHpGauge.DOFillAmount(tmpH, 0.7f).SetEase(Ease.OutBack);
-        topPanelProgressHead.DOLocalMoveX(Mathf.Lerp(cameraRangeTopLeft.localPosition.x, cameraRangeBottomRight.localPosition.x, tmpH), 0.7f).SetEase(Ease.OutBack);
+        allBlockHpGauge.DOFillAmount(progress, 0.7f).SetEase(Ease.OutBack);
+        topPanelProgressHead.DOLocalMoveX(Mathf.Lerp(cameraRangeTopLeft.localPosition.x, cameraRangeBottomRight.localPosition.x, progress), 0.7f).SetEase(Ease.OutBack);
         
         // Clearing a stage cancels any pending return and hides the button. Game over, revive and
         // next-ball do the same.
@@ -1320,9 +1320,9 @@ public class M_InGameUIManager : MonoBehaviour, IEventListener
             StopCoroutine(activeReturnCor);
         }
 
-        if (excuteReturnCor != null)
+        if (executeReturnCor != null)
         {
-            StopCoroutine(excuteReturnCor);
+            StopCoroutine(executeReturnCor);
         }
         
         returnButton.DOScale(0, 0.1f);
@@ -1335,9 +1335,9 @@ public class M_InGameUIManager : MonoBehaviour, IEventListener
             StopCoroutine(activeReturnCor);
         }
 
-        if (excuteReturnCor != null)
+        if (executeReturnCor != null)
         {
-            StopCoroutine(excuteReturnCor);
+            StopCoroutine(executeReturnCor);
         }
         
         returnButton.DOScale(0, 0.1f);
@@ -1361,9 +1361,9 @@ public class M_InGameUIManager : MonoBehaviour, IEventListener
             StopCoroutine(activeReturnCor);
         }
 
-        if (excuteReturnCor != null)
+        if (executeReturnCor != null)
         {
-            StopCoroutine(excuteReturnCor);
+            StopCoroutine(executeReturnCor);
         }
         
         returnButton.DOScale(0, 0.1f);
@@ -1376,9 +1376,9 @@ public class M_InGameUIManager : MonoBehaviour, IEventListener
             StopCoroutine(activeReturnCor);
         }
 
-        if (excuteReturnCor != null)
+        if (executeReturnCor != null)
         {
-            StopCoroutine(excuteReturnCor);
+            StopCoroutine(executeReturnCor);
         }
         
         returnButton.DOScale(0, 0.1f);
@@ -1419,7 +1419,7 @@ public class M_InGameUIManager : MonoBehaviour, IEventListener
         // Picks one of three button groups at random; gameOver3ButtonList needs at least three
         // entries.
         int tmpIndex = UnityEngine.Random.Range(0, 3);
-        Transform tmpList = gameOver3ButtonList[tmpIndex];
+        Transform shownButtonGroup = gameOver3ButtonList[tmpIndex];
 
         int tmpBestStage = M_DataManager.Instance.dbUser.bestStage;
 
@@ -1484,7 +1484,7 @@ public class M_InGameUIManager : MonoBehaviour, IEventListener
         
         yield return new WaitForSeconds(0.2f);
         
-        tmpList.GetChild(0).DOScale(1, 0.2f).SetEase(Ease.OutBack);
+        shownButtonGroup.GetChild(0).DOScale(1, 0.2f).SetEase(Ease.OutBack);
         // Realtime wait, so this step still finishes even if timeScale has been set to 0
         // meanwhile.
         yield return new WaitForSecondsRealtime(0.1f);
@@ -1512,16 +1512,16 @@ public class M_InGameUIManager : MonoBehaviour, IEventListener
                 StopCoroutine(activeReturnCor);
             }
 
-            if (excuteReturnCor != null)
+            if (executeReturnCor != null)
             {
-                StopCoroutine(excuteReturnCor);
+                StopCoroutine(executeReturnCor);
             }
 
             activeReturnCor = StartCoroutine(ActiveReturnButtonCor());
         }
     }
     
-    public IEnumerator ExcuseReturnCor()
+    public IEnumerator ExecuteReturnCor()
     {
         if (!isClickReturn)
         {
@@ -1558,12 +1558,12 @@ public class M_InGameUIManager : MonoBehaviour, IEventListener
 
     public void ClickReturnButton()
     {
-        if (excuteReturnCor != null)
+        if (executeReturnCor != null)
         {
-            StopCoroutine(excuteReturnCor);
+            StopCoroutine(executeReturnCor);
         }
 
-        excuteReturnCor = StartCoroutine(ExcuseReturnCor());
+        executeReturnCor = StartCoroutine(ExecuteReturnCor());
     }
 
     public void ActiveReturnButton()
@@ -1579,7 +1579,7 @@ public class M_InGameUIManager : MonoBehaviour, IEventListener
         // Scaled wait, so pausing also delays the button's appearance.
         yield return new WaitForSeconds(VarList.activeReturnButtonTime);
         ActiveReturnButton();
-        var tmpTime = new WaitForSeconds(1);
+        var returnTimerSecond = new WaitForSeconds(1);
         returnTimer = VarList.returnTimer;
         returnTimerText.text = returnTimer.ToString();
         yield return new WaitForSeconds(0.1f);
@@ -1588,7 +1588,7 @@ public class M_InGameUIManager : MonoBehaviour, IEventListener
         // itself.
         while (returnTimer > 0)
         {
-            yield return tmpTime;
+            yield return returnTimerSecond;
             returnTimer--;
             returnTimerText.text = returnTimer.ToString();
             if (returnTimer <= 5)
@@ -1606,12 +1606,12 @@ public class M_InGameUIManager : MonoBehaviour, IEventListener
             }
         }
         
-        if (excuteReturnCor != null)
+        if (executeReturnCor != null)
         {
-            StopCoroutine(excuteReturnCor);
+            StopCoroutine(executeReturnCor);
         }
 
-        excuteReturnCor = StartCoroutine(ExcuseReturnCor());
+        executeReturnCor = StartCoroutine(ExecuteReturnCor());
     }
 
     public IEnumerator InactiveUpgradeUiGoGacha()
@@ -1636,7 +1636,7 @@ public class M_InGameUIManager : MonoBehaviour, IEventListener
         yield return new WaitForSeconds(0.1f);
         upgradeInAppButton.DOLocalMove(upgradeInAppButtonFirstPos, 0.3f).SetEase(Ease.InBack);
         yield return new WaitForSeconds(0.07f);
-        if (isScore500Up)
+        if (isWayPointStartOpen)
         {
             upgradeWayPointStartButton.DOLocalMove(upgradeWayPointStartButtonFirstPos, 0.3f).SetEase(Ease.InBack);
         }
@@ -1762,11 +1762,11 @@ public class M_InGameUIManager : MonoBehaviour, IEventListener
             pauseHomeButton.DOScale(0, 0);
             pausePlayButton.DOScale(0, 0);
 
-            foreach (var VARIABLE in pause3ButtonList)
+            foreach (var buttonGroup in pause3ButtonList)
             {
-                for (int i = 0; i < VARIABLE.childCount; i++)
+                for (int i = 0; i < buttonGroup.childCount; i++)
                 {
-                    VARIABLE.GetChild(i).DOScale(0, 0);
+                    buttonGroup.GetChild(i).DOScale(0, 0);
                 }
             }
             
@@ -1774,7 +1774,7 @@ public class M_InGameUIManager : MonoBehaviour, IEventListener
             // pause3ButtonList needs at least three entries.
             int tmpIndex = UnityEngine.Random.Range(0, 3);
             
-            Transform tmpList = pause3ButtonList[tmpIndex];
+            Transform shownButtonGroup = pause3ButtonList[tmpIndex];
             
             isPause = true;
             // Pause freezes scaled time, so the tweens below use SetUpdate(true) and realtime
@@ -1796,9 +1796,9 @@ public class M_InGameUIManager : MonoBehaviour, IEventListener
             
             yield return new WaitForSecondsRealtime(0.04f);
             
-            for (int i = 0; i < tmpList.childCount; i++)
+            for (int i = 0; i < shownButtonGroup.childCount; i++)
             {
-                tmpList.GetChild(i).DOScale(1, 0.1f).SetEase(Ease.OutBack).SetUpdate(true);
+                shownButtonGroup.GetChild(i).DOScale(1, 0.1f).SetEase(Ease.OutBack).SetUpdate(true);
                 yield return new WaitForSecondsRealtime(0.04f);
             }
         }
