@@ -474,14 +474,14 @@ public class O_BallDeck : MonoBehaviour {
         }
         // True means every slot is empty; both start buttons are then disabled and dimmed to 0.2
         // alpha, so a run cannot start with no balls.
-        bool isChange = true;
+        bool isEmptyDeck = true;
         foreach (int nowDeckIndex in nowBallDeck) {
             if (nowDeckIndex != -1) {
-                isChange = false;
+                isEmptyDeck = false;
                 break;
             }
         }
-        if (!isChange) {
+        if (!isEmptyDeck) {
             wayPointStartButton.interactable = true;
             wayPointStartButtonBack.DOFade(1, 0);
             wayPointStartButtonPlayIcon.DOFade(1, 0);
@@ -512,32 +512,32 @@ public class O_BallDeck : MonoBehaviour {
         M_EventManager.Instance.PostNotification(EnumList.EVENT_TYPE.UPDATE_DB_NOW_BALL_DECK, this, nowBallDeck);
     }
     public int GetUpgradeCoin(int param) {
-        int temp = 0;
-        int nextTemp = 0;
+        int upgradeStep = 0;
+        int riseCoin = 0;
 
         // Only grades 1, 2 and 3 set a step; any other grade leaves it at 0, so the cost stays at
         // startUpgradeCoin for every level.
         switch (dataManager.dbUser.ballInfo[param].grade) {
             case 3:
-                temp = 50;
+                upgradeStep = 50;
                 break;
             case 2:
-                temp = 100;
+                upgradeStep = 100;
                 break;
             case 1:
-                temp = 500;
+                upgradeStep = 500;
                 break;
         }
-        int tempStart = dataManager.dbUser.ballInfo[param].startUpgradeCoin;
+        int upgradeCoin = dataManager.dbUser.ballInfo[param].startUpgradeCoin;
         int nowLv = dataManager.dbUser.ballLevel[param];
         // Cost grows by an amount that itself rises by the grade step each level. Example: grade 3
         // (step 50), startUpgradeCoin 100, level 4 gives 100 + 50 + 100 + 150 = 400. Level 1 or 0
         // runs no loop and returns startUpgradeCoin unchanged.
         for (int j = 0; j < nowLv - 1; j++) {
-            nextTemp += temp;
-            tempStart += nextTemp;
+            riseCoin += upgradeStep;
+            upgradeCoin += riseCoin;
         }
-        return tempStart;
+        return upgradeCoin;
     }
 
     public void PointerDownInDeck(int deckIndex) {

@@ -72,16 +72,16 @@ public class O_Block : MonoBehaviour {
 		// product, such as at level 0, is not subtracted.
 		splashDamage = tmpDataMgr.dbUser.ballInfo [19].beginDamage;
 
-		var tmp = tmpDataMgr.dbUser.ballInfo [19].riseDamage * (tmpDataMgr.dbUser.ballLevel [19] - 1);
-		if (tmp > 0) {
-			splashDamage += tmp;
+		var splashRiseDamage = tmpDataMgr.dbUser.ballInfo [19].riseDamage * (tmpDataMgr.dbUser.ballLevel [19] - 1);
+		if (splashRiseDamage > 0) {
+			splashDamage += splashRiseDamage;
 		}
 
 		ghostDamage = tmpDataMgr.dbUser.ballInfo [20].beginDamage;
 
-		var tmp2 = tmpDataMgr.dbUser.ballInfo [20].riseDamage * (tmpDataMgr.dbUser.ballLevel [20] - 1);
-		if (tmp2 > 0) {
-			ghostDamage += tmp2;
+		var ghostRiseDamage = tmpDataMgr.dbUser.ballInfo [20].riseDamage * (tmpDataMgr.dbUser.ballLevel [20] - 1);
+		if (ghostRiseDamage > 0) {
+			ghostDamage += ghostRiseDamage;
 		}
 	}
 

@@ -24,9 +24,9 @@ public class O_BlockBreakPool : MonoBehaviour {
 	}
 
 	void OnBlockBreakParticle(Vector3 param){
-		GameObject tmp;
-		if (blockBreakParticleParent.TryGetNextObject (param, Quaternion.identity, out tmp))
-			StartCoroutine (BlockBreakParticle (tmp));
+		GameObject tmpObj;
+		if (blockBreakParticleParent.TryGetNextObject (param, Quaternion.identity, out tmpObj))
+			StartCoroutine (BlockBreakParticle (tmpObj));
 	}
 
 	public IEnumerator BlockBreakParticle(GameObject param){

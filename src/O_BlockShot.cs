@@ -34,14 +34,14 @@ public class O_BlockShot : MonoBehaviour {
 			M_EventManager.Instance.PostNotification (EnumList.EVENT_TYPE.CAMERA_SHAKE, this, 0.1f);
 
 			Vector3 dir;
-			bool isContract = false;
+			bool isContact = false;
 			if (col.contacts.Length > 0) {
-				isContract = true;
+				isContact = true;
 			}
 
 			// If there are no contact points, dir stays zero, so no force is applied and the
 			// effect appears at the ball's position.
-			if (isContract) {
+			if (isContact) {
 				ContactPoint2D cont = col.contacts [0];
 				dir = cont.normal;
 				M_EventManager.Instance.PostNotification (EnumList.EVENT_TYPE.BALL_PARTICLE, this, new BallParticle(0 , cont.point));
