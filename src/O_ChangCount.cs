@@ -155,7 +155,7 @@ public class O_ChangCount : MonoBehaviour
         Vector3 firstAngle = rotateAngle * transform.up;
         // Angle step between shots. With a range of 60 and count 4 the step is 20, giving -30,
         // -10, 10 and 30. A count of 1 divides by zero.
-        float tmpCount = VarList.changeCountAngleRange / (count - 1);
+        float angleStep = VarList.changeCountAngleRange / (count - 1);
         yield return new WaitForSeconds(1f);
         soundManager.changeCountShot.Play();
 
@@ -169,8 +169,8 @@ public class O_ChangCount : MonoBehaviour
 
         for (int a = 0; a < count; a++)
         {
-            M_EventManager.Instance.PostNotification(EVENT_TYPE.CHANGE_COUNT_CREATE_BALL, this, new ChangeCountInfo(tmpBall.ballIndex, (Vector2)(firstAngle.normalized * power), (Vector2)shotPos.position));
-            firstAngle = Quaternion.Euler(0f, 0f, tmpCount) * firstAngle;
+            M_EventManager.Instance.PostNotification(EVENT_TYPE.CHANGE_COUNT_CREATE_BALL, this, new ChangeCountInfo(tmpBall.ballIndex, firstAngle.normalized * power, shotPos.position));
+            firstAngle = Quaternion.Euler(0f, 0f, angleStep) * firstAngle;
         }
         tmpBall.transform.DOScale(beforeBallScale, 0.05f);
         transform.DOKill();
@@ -208,8 +208,7 @@ public class O_ChangCount : MonoBehaviour
     private float GetAngle(Vector2 param)
     {
         // The -90 offset makes 0 degrees point along +Y, matching transform.up.
-        float angle = Mathf.Atan2(param.y, param.x) * Mathf.Rad2Deg - 90f;
-        return angle;
+        return Mathf.Atan2(param.y, param.x) * Mathf.Rad2Deg - 90f;
     }
 
 

@@ -22,11 +22,11 @@ public class O_RangeForGhost : MonoBehaviour {
 			Rigidbody2D tmpRigid = col.GetComponent<Rigidbody2D> ();
 
 			float tmpMagnitude = tmpRigid.velocity.magnitude;
-			Vector3 tmpNormal = tmpRigid.velocity.normalized;
+			Vector2 tmpDirection = tmpRigid.velocity.normalized;
 
 			// Only the direction is reflected, then the original speed is reapplied, so the bounce
 			// keeps its speed.
-			Vector2 tmpVelocity = Vector2.Reflect (tmpNormal, normalVec);
+			Vector2 tmpVelocity = Vector2.Reflect (tmpDirection, normalVec);
 			tmpRigid.velocity = tmpVelocity * tmpMagnitude;
 		}
 	}
