@@ -66,7 +66,8 @@ public class O_TopBallList : MonoBehaviour {
 		}
 
 		// Resets moveBallIndex to 0 and reactivates every element for the new round.
-		for (int i = (moveBallIndex = 0); i < ballList.Length; i++) {
+		moveBallIndex = 0;
+		for (int i = 0; i < ballList.Length; i++) {
 			ballList [i].gameObject.SetActive (true);
 		}
 
@@ -104,9 +105,8 @@ public class O_TopBallList : MonoBehaviour {
 		}
 
 		// Only entries before the first -1 get an element; with no -1, every entry does.
-		int tmpLen = param.Length;
 		int len = 0;
-		for (int i = 0; i < tmpLen; i++) {
+		for (int i = 0; i < param.Length; i++) {
 			if (param [i] == -1) {
 				break;
 			}

@@ -126,8 +126,8 @@ public class O_TouchPanel : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
             aimImage.transform.DOPause();
             aimImage.transform.DOScale(1, 0.1f);
 
-            Vector3 v3 = Camera.main.ScreenToWorldPoint(eventData.position);
-            aimImage.transform.position = new Vector3(v3.x, v3.y, 0);
+            Vector3 screenToWorldPosition = Camera.main.ScreenToWorldPoint(eventData.position);
+            aimImage.transform.position = new Vector3(screenToWorldPosition.x, screenToWorldPosition.y, 0);
             aimImage.SetActive(true);
 
             downPos = eventData.position;
@@ -185,9 +185,8 @@ public class O_TouchPanel : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
                                 if (touchDir.x > 0)
                                 {
                                     Quaternion rotation = Quaternion.Euler(0, 0, VarList.touchAngleMax);
-                                    Vector3 vec = Vector3.right;
 
-                                    Vector3 newVec = rotation * vec;
+                                    Vector3 newVec = rotation * Vector3.right;
 
                                     shotArrow.transform.up = newVec;
                                     dir = newVec;
@@ -195,9 +194,8 @@ public class O_TouchPanel : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
                                 else
                                 {
                                     Quaternion rotation = Quaternion.Euler(0, 0, -VarList.touchAngleMax);
-                                    Vector3 vec = Vector3.left;
 
-                                    Vector3 newVec = rotation * vec;
+                                    Vector3 newVec = rotation * Vector3.left;
 
                                     shotArrow.transform.up = newVec;
                                     dir = newVec;
