@@ -329,7 +329,7 @@ public class M_GachaUIManager : MonoBehaviour {
     public IEnumerator ColorChange()
     {
         WaitForSeconds colorChangeSecond = new WaitForSeconds(colorCoolTime);
-        int tmp = 0;
+        int colorOffset = 0;
         while (true)
         {
             for (int i = 0; i < textColorList.Length; i++)
@@ -337,7 +337,7 @@ public class M_GachaUIManager : MonoBehaviour {
                 // Colours rotate by one step per tick: with 3 colours and offset 1, text 0 gets
                 // colour 1, text 1 colour 2 and text 2 wraps to colour 0. topText must have at
                 // least as many entries as textColorList.
-                int tmpIndex = i + tmp;
+                int tmpIndex = i + colorOffset;
                 if (tmpIndex >= textColorList.Length)
                 {
                     tmpIndex -= textColorList.Length;
@@ -346,9 +346,9 @@ public class M_GachaUIManager : MonoBehaviour {
 
             }
 
-            tmp++;
-            if (tmp >= textColorList.Length)
-                tmp = 0;
+            colorOffset++;
+            if (colorOffset >= textColorList.Length)
+                colorOffset = 0;
             yield return colorChangeSecond;
         }
     }
@@ -462,14 +462,11 @@ public class M_GachaUIManager : MonoBehaviour {
             case 3:
                 // Random.Range with int bounds excludes the upper bound, so the pick stays within
                 // the list; an empty grade list would make the index lookup throw.
-                int tmpRandom = Random.Range(0, ballNormalList.Count);
-                return ballNormalList[tmpRandom];
+                return ballNormalList[Random.Range(0, ballNormalList.Count)];
             case 2:
-                int tmpRandom2 = Random.Range(0, ballUniqueList.Count);
-                return ballUniqueList[tmpRandom2];
+                return ballUniqueList[Random.Range(0, ballUniqueList.Count)];
             case 1:
-                int tmpRandom3 = Random.Range(0, ballLegendaryList.Count);
-                return ballLegendaryList[tmpRandom3];
+                return ballLegendaryList[Random.Range(0, ballLegendaryList.Count)];
         }
 
         // Reached only for a grade outside 1 to 3, which FixBallGrade never returns.
@@ -603,9 +600,9 @@ public class M_GachaUIManager : MonoBehaviour {
             yield return new WaitForSeconds(0.14f);
         }
 
-        GameObject tmpObject2;
-        insertCoinPool.TryGetNextObject(coinFirstPos.position, Quaternion.identity, out tmpObject2);
-        yield return StartCoroutine(InsertCoin(tmpObject2.transform, param));
+        GameObject lastCoinObject;
+        insertCoinPool.TryGetNextObject(coinFirstPos.position, Quaternion.identity, out lastCoinObject);
+        yield return StartCoroutine(InsertCoin(lastCoinObject.transform, param));
         StartCoroutine(ShakeGachaBox(param, false));
     }
 
@@ -741,12 +738,12 @@ public class M_GachaUIManager : MonoBehaviour {
         {
             // Slots fill in draw order: the shown ball is removed only at the end of this call, so
             // the first of 10 queued gets slot 0 and the last ball shown gets slot 9.
-            int tmpRandom = 10 - gainBallIndexList.Count;
-            gainBallList[tmpRandom].transform.gameObject.SetActive(true);
+            int slotIndex = 10 - gainBallIndexList.Count;
+            gainBallList[slotIndex].transform.gameObject.SetActive(true);
 
 
-            gainBallList[tmpRandom].sprite = ballSprite[tmpGainBall.index];
-            gainBallList[tmpRandom].SetNativeSize();
+            gainBallList[slotIndex].sprite = ballSprite[tmpGainBall.index];
+            gainBallList[slotIndex].SetNativeSize();
 
             gacha10NameText.text = tmpGainBall.name.ToString();
             Gacha10NameImage.SetActive(true);
