@@ -56,21 +56,18 @@ public static class VarList
             divideValue = VarList.blockColorChangeGap;
         }
 
-        int colorCountForDamageToElement = (int)(hp / divideValue);
+        int colorIndex = (int)(hp / divideValue);
         float changeColorGap = hp % divideValue;
 
-        int a = colorCountForDamageToElement;
-        int b = a + 1;
+        int nextColorIndex = colorIndex + 1;
 
-        // The clamp keeps the top band from reading past the array; there a and b are equal.
-        if (b > VarList.blockColor.Length - 1)
+        // The clamp keeps the top band from reading past the array; there both indices are equal.
+        if (nextColorIndex > VarList.blockColor.Length - 1)
         {
-            b = VarList.blockColor.Length - 1;
+            nextColorIndex = VarList.blockColor.Length - 1;
         }
 
-        Color newColor = Color.Lerp(VarList.blockColor[a], VarList.blockColor[b], (changeColorGap) / divideValue);
-
-        return newColor;
+        return Color.Lerp(VarList.blockColor[colorIndex], VarList.blockColor[nextColorIndex], changeColorGap / divideValue);
     }
     #endregion
 
