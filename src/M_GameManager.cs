@@ -82,7 +82,7 @@ public class M_GameManager : MonoBehaviour, IEventListener
 
     private void AfterAwake()
     {
-        Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
         Application.targetFrameRate = 60;
     }
 
