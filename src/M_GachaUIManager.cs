@@ -7,7 +7,7 @@ using ZennoVia.EnumList;
 
 public class M_GachaUIManager : MonoBehaviour {
 
-    string newOrUpdateStrig;
+    string newOrUpdateString;
 
     public Image tutorialGachaPanel;
     public Image tutorialGachaPanel2;
@@ -247,9 +247,9 @@ public class M_GachaUIManager : MonoBehaviour {
         isTutorial = !M_DataManager.Instance.dbUser.isCompleTutorial;
 
         if (M_DataManager.Instance.dbUser.isNewUser)
-            newOrUpdateStrig = " 신규";
+            newOrUpdateString = " 신규";
         else
-            newOrUpdateStrig = " 기존";
+            newOrUpdateString = " 기존";
         
     }
 
@@ -392,7 +392,7 @@ public class M_GachaUIManager : MonoBehaviour {
 
     public void ClickGachaInsert1()
     {
-        SA.Analytics.Google.Manager.Client.SendEventHit(VarList.nowVer.ToString()+ newOrUpdateStrig, "갓차", "1", -1, false);
+        SA.Analytics.Google.Manager.Client.SendEventHit(VarList.nowVer.ToString()+ newOrUpdateString, "갓차", "1", -1, false);
         if (isTutorial)
         {
             tutorialGachaHandObject.SetActive(false);
@@ -412,7 +412,7 @@ public class M_GachaUIManager : MonoBehaviour {
 
     public void ClickGachaInsert10()
     {
-        SA.Analytics.Google.Manager.Client.SendEventHit(VarList.nowVer.ToString()+ newOrUpdateStrig, "갓차", "10", -1, false);
+        SA.Analytics.Google.Manager.Client.SendEventHit(VarList.nowVer.ToString()+ newOrUpdateString, "갓차", "10", -1, false);
         M_SoundManager.Instance.click.Play();
         GainCoin(-VarList.gacha10Coin);
 

@@ -11,7 +11,7 @@ using SA.Analytics.Google;
 public class M_InGameUIManager : MonoBehaviour, IEventListener
 {
     public Transform checkPointText;
-    string newOrUpdateStrig;
+    string newOrUpdateString;
     bool isWayPointStartOpen;
 
     public O_ClickEffect startButton;
@@ -829,18 +829,18 @@ public class M_InGameUIManager : MonoBehaviour, IEventListener
         }
     }
 
-    void StartGameEffect(O_ClickEffect buttom)
+    void StartGameEffect(O_ClickEffect button)
     {
         // Same reset before the punch. isOnce buttons also become non-interactable after one
         // press.
-        buttom.transform.DOKill();
-        buttom.transform.localScale = Vector3.one * buttom.firstScale;
-        buttom.transform.DOPunchScale(Vector3.one * buttom.effectAmount * buttom.firstScale, buttom.effectTime, 1);
+        button.transform.DOKill();
+        button.transform.localScale = Vector3.one * button.firstScale;
+        button.transform.DOPunchScale(Vector3.one * button.effectAmount * button.firstScale, button.effectTime, 1);
 
-        if (buttom.isOnce)
+        if (button.isOnce)
         {
-            buttom.isActive = false;
-            buttom.GetComponent<Button>().interactable = false;
+            button.isActive = false;
+            button.GetComponent<Button>().interactable = false;
         }
     }
 
@@ -1157,11 +1157,11 @@ public class M_InGameUIManager : MonoBehaviour, IEventListener
         if (M_DataManager.Instance.dbUser.isNewUser)
         {
             // Suffix appended to the analytics category to split new and returning users.
-            newOrUpdateStrig = " 신규";
+            newOrUpdateString = " 신규";
         }
         else
         {
-            newOrUpdateStrig = " 기존";
+            newOrUpdateString = " 기존";
         }
     }
 
@@ -1237,7 +1237,7 @@ public class M_InGameUIManager : MonoBehaviour, IEventListener
             startButton.GetComponent<Button>().interactable = false;
             soundManager.click.Play();
             StartCoroutine(GameStartUI(1));
-            Manager.Client.SendEventHit(VarList.nowVer + newOrUpdateStrig, "웨이포인트스타트", "노애즈구매", -1, false);
+            Manager.Client.SendEventHit(VarList.nowVer + newOrUpdateString, "웨이포인트스타트", "노애즈구매", -1, false);
         }
         else
         {
@@ -1247,7 +1247,7 @@ public class M_InGameUIManager : MonoBehaviour, IEventListener
             startButton.GetComponent<Button>().interactable = false;
             soundManager.click.Play();
             StartCoroutine(GameStartUI(1));
-            Manager.Client.SendEventHit(VarList.nowVer + newOrUpdateStrig, "웨이포인트스타트", "노애즈미구매", -1, false);
+            Manager.Client.SendEventHit(VarList.nowVer + newOrUpdateString, "웨이포인트스타트", "노애즈미구매", -1, false);
         }
     }
 
@@ -1657,7 +1657,7 @@ public class M_InGameUIManager : MonoBehaviour, IEventListener
 
     public void ClickGachaInAppPanel()
     {
-        Manager.Client.SendEventHit(VarList.nowVer + newOrUpdateStrig, "인앱패널사이드갓차", "인앱패널사이드갓차", -1, false);
+        Manager.Client.SendEventHit(VarList.nowVer + newOrUpdateString, "인앱패널사이드갓차", "인앱패널사이드갓차", -1, false);
         soundManager.click.Play();
         M_EventManager.Instance.PostNotification(EnumList.EVENT_TYPE.CHANGE_SCENE, this, 3);
     }

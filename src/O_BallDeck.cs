@@ -6,7 +6,7 @@ using DG.Tweening;
 using ZennoVia;
 
 public class O_BallDeck : MonoBehaviour {
-    private string newOrUpdateStrig;
+    private string newOrUpdateString;
     public Image[] ballImageElement;
     public Transform[] deckArea;
     private bool isDrag = false;
@@ -157,9 +157,9 @@ public class O_BallDeck : MonoBehaviour {
         isFirst = false;
 
         if(M_DataManager.Instance.dbUser.isNewUser) {
-            newOrUpdateStrig = " 신규";
+            newOrUpdateString = " 신규";
         }else {
-            newOrUpdateStrig = " 기존";
+            newOrUpdateString = " 기존";
         }
     }
 
@@ -282,13 +282,13 @@ public class O_BallDeck : MonoBehaviour {
 
         switch (dataManager.dbUser.ballInfo[nowSelectBallIndex].grade) {
             case 3:
-                SA.Analytics.Google.Manager.Client.SendEventHit(VarList.nowVer.ToString() + newOrUpdateStrig, "업그레이드", "노말", -1);
+                SA.Analytics.Google.Manager.Client.SendEventHit(VarList.nowVer.ToString() + newOrUpdateString, "업그레이드", "노말", -1);
                 break;
             case 2:
-                SA.Analytics.Google.Manager.Client.SendEventHit(VarList.nowVer.ToString() + newOrUpdateStrig, "업그레이드", "유니크", -1);
+                SA.Analytics.Google.Manager.Client.SendEventHit(VarList.nowVer.ToString() + newOrUpdateString, "업그레이드", "유니크", -1);
                 break;
             case 1:
-                SA.Analytics.Google.Manager.Client.SendEventHit(VarList.nowVer.ToString() + newOrUpdateStrig, "업그레이드", "레전더리", -1);
+                SA.Analytics.Google.Manager.Client.SendEventHit(VarList.nowVer.ToString() + newOrUpdateString, "업그레이드", "레전더리", -1);
                 break;
         }
         // Redraws the button after the level rose, so the new price and whether the player can
@@ -634,7 +634,7 @@ public class O_BallDeck : MonoBehaviour {
                     }
                 }
                 if (ballCount >= VarList.ballDeckMaxCount) {
-                    SA.Analytics.Google.Manager.Client.SendEventHit(VarList.nowVer.ToString() + newOrUpdateStrig, "공5개", "공5개", -1);
+                    SA.Analytics.Google.Manager.Client.SendEventHit(VarList.nowVer.ToString() + newOrUpdateString, "공5개", "공5개", -1);
                     M_EventManager.Instance.PostNotification(EnumList.EVENT_TYPE.UPDATE_DB_IS_COMPLATE_5_BALL_DECK, this, null);
                 }
             }

@@ -17,7 +17,7 @@ public class O_CameraRange : MonoBehaviour {
 	// 4 is left
 	public int dir;
 
-	private Vector2[] edgePoins = new Vector2[2]; 
+	private Vector2[] edgePoints = new Vector2[2]; 
 
 	private void InitEventListener(){
 		M_EventManager.Instance.AddListener (EnumList.EVENT_TYPE.SET_CAMERA_RANGE, OnEvent);
@@ -45,37 +45,37 @@ public class O_CameraRange : MonoBehaviour {
 		{
 		case 1:
 
-			edgePoins [0] = new Vector2 (cameraRangeTopLeft.position.x, cameraRangeTopLeft.position.y);
-			edgePoins [1] = new Vector2 (cameraRangeBottomRight.position.x, cameraRangeTopLeft.position.y);
+			edgePoints [0] = new Vector2 (cameraRangeTopLeft.position.x, cameraRangeTopLeft.position.y);
+			edgePoints [1] = new Vector2 (cameraRangeBottomRight.position.x, cameraRangeTopLeft.position.y);
 
 			// The points array is reused and assigned again each time, so the collider receives
 			// the new coordinates.
-			edge.points = edgePoins;
+			edge.points = edgePoints;
 			
 			break;
 		case 2:
 
-			edgePoins [0] = new Vector2 (cameraRangeBottomRight.position.x, cameraRangeTopLeft.position.y);
-			edgePoins [1] = new Vector2 (cameraRangeBottomRight.position.x, cameraRangeBottomRight.position.y);
+			edgePoints [0] = new Vector2 (cameraRangeBottomRight.position.x, cameraRangeTopLeft.position.y);
+			edgePoints [1] = new Vector2 (cameraRangeBottomRight.position.x, cameraRangeBottomRight.position.y);
 
-			edge.points = edgePoins;
+			edge.points = edgePoints;
 
 			break;
 		case 3:
 
-			edgePoins [0] = new Vector2 (cameraRangeTopLeft.position.x, cameraRangeBottomRight.position.y);
-			edgePoins [1] = new Vector2 (cameraRangeBottomRight.position.x, cameraRangeBottomRight.position.y);
+			edgePoints [0] = new Vector2 (cameraRangeTopLeft.position.x, cameraRangeBottomRight.position.y);
+			edgePoints [1] = new Vector2 (cameraRangeBottomRight.position.x, cameraRangeBottomRight.position.y);
 
-			edge.points = edgePoins;
+			edge.points = edgePoints;
 
 			break;
 
 		case 4:
 
-			edgePoins [0] = new Vector2 (cameraRangeTopLeft.position.x, cameraRangeTopLeft.position.y);
-			edgePoins [1] = new Vector2 (cameraRangeTopLeft.position.x, cameraRangeBottomRight.position.y);
+			edgePoints [0] = new Vector2 (cameraRangeTopLeft.position.x, cameraRangeTopLeft.position.y);
+			edgePoints [1] = new Vector2 (cameraRangeTopLeft.position.x, cameraRangeBottomRight.position.y);
 
-			edge.points = edgePoins;
+			edge.points = edgePoints;
 
 			break;
 		}

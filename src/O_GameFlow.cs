@@ -57,7 +57,7 @@ public class O_GameFlow : MonoBehaviour
     WaitForSeconds createSplashSecond1 = new WaitForSeconds(VarList.splashTime);
     WaitForSeconds createSplashSecond2 = new WaitForSeconds(0.5f);
 
-    string newOrUpdateStrig = "";
+    string newOrUpdateString = "";
     bool isClear; //현재 스테이지를 클리어했는지
     #endregion
 
@@ -426,11 +426,11 @@ public class O_GameFlow : MonoBehaviour
 
         if (M_DataManager.Instance.dbUser.isNewUser)
         {
-            newOrUpdateStrig = " 신규";
+            newOrUpdateString = " 신규";
         }
         else
         {
-            newOrUpdateStrig = " 기존";
+            newOrUpdateString = " 기존";
         }
        
 
@@ -539,7 +539,7 @@ public class O_GameFlow : MonoBehaviour
 
         if (!M_DataManager.Instance.IsStageClearOnce(tmpStage))
         {
-            SA.Analytics.Google.Manager.Client.SendEventHit((VarList.nowVer.ToString() + newOrUpdateStrig), "스테이지첫시도", tmpStage.ToString(), -1, false);
+            SA.Analytics.Google.Manager.Client.SendEventHit((VarList.nowVer.ToString() + newOrUpdateString), "스테이지첫시도", tmpStage.ToString(), -1, false);
         }
 
         int randNum = -2;

@@ -151,11 +151,11 @@ public class O_TouchPanel : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
                     // resolution. On a 2208-pixel-high screen a 100-pixel drag gives about 0.906,
                     // which is touchMinRange.
                     touchDir = downPos - eventData.position;
-                    float lenght = touchDir.magnitude * VarList.touchLeghtFix;
+                    float length = touchDir.magnitude * VarList.touchLeghtFix;
 
                     // Too short a drag clears isPossibleShot, so releasing here cancels instead of
                     // shooting.
-                    if (lenght < VarList.touchMinRange)
+                    if (length < VarList.touchMinRange)
                     {
                         dragAmount = 0;
 
@@ -205,9 +205,9 @@ public class O_TouchPanel : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
                             // Maps length from [min, min + max] to dragAmount 0..1. Example: min
                             // 0.906, max 2.717 and length 2.264 give 0.5, an arrow twice its base
                             // height and the head halfway to ballMaxDownPos.
-                            if (lenght < VarList.touchMaxRange + VarList.touchMinRange)
+                            if (length < VarList.touchMaxRange + VarList.touchMinRange)
                             {
-                                dragAmount = (lenght - VarList.touchMinRange) / VarList.touchMaxRange;
+                                dragAmount = (length - VarList.touchMinRange) / VarList.touchMaxRange;
                                 
                                 float newRectSize = Mathf.Lerp(touchArrowMinScaleY, touchArrowMaxScaleY, dragAmount);
                                 shotArrowRect.sizeDelta = new Vector2(shotArrowRect.rect.width, newRectSize);
